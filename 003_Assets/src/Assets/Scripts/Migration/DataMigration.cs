@@ -1,0 +1,171 @@
+using System;
+using PriveLio.Diagnostics;
+using Data;
+using UnityEngine;
+
+public static class DataMigration
+{
+	/// <summary>
+	/// 퀘스트 마이그레이션.
+	/// </summary>
+	public static void QuestMigration()
+	{
+		bool questMigrationComplete = PlayerPrefs.HasKey("QuestMigration1.0.5");
+		
+		if (DataContainer<Root>.Data.options.record.currentVersion.Equals("1.0.5") && !questMigrationComplete)
+		{
+			QuestClearMigration();
+			QuestPackageClearMigration();
+			QuestFiveStarMigration();
+			
+			// 총 이동 카운트
+			QuestCommonMigration("move", DataContainer<Root>.Data.userdata.record.allMoveCount);
+			QuestCommonMigration("crown", DataContainer<Root>.Data.PackageClearCount());
+			QuestCommonMigration("quest", DataContainer<Root>.Data.QuestClearCount());
+			
+			
+			PlayerPrefs.SetString("QuestMigration1.0.5", "true");
+			PlayerPrefs.Save ();
+		}
+	}
+	
+	static void QuestClearMigration()
+	{
+		for (int i=0; i<DataContainer<Root>.Data.quests.Length; i++)
+		{
+			// 퀘스트 고치기 - Clear
+			if (DataContainer<Root>.Data.quests[i].successmethod.Equals("clear"))
+			{
+				string[] splitCleartarget = DataContainer<Root>.Data.quests[i].cleartarget.Split(',');
+				
+				int packageindex = Array.FindIndex(DataContainer<Root>.Data.packages, (item) => item.name.Equals(splitCleartarget[0]));
+				
+				bool levelclear = DataContainer<Root>.Data.packages[packageindex].levels[Convert.ToInt32(splitCleartarget[1]) - 1].record.isClear;
+				bool questclear = DataContainer<Root>.Data.quests[i].record.isClear;
+				
+				if (levelclear == true && questclear == false)
+				{
+					Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
+					PlayerPrefs.SetString("save_assert_key", "DataMigration.QuestClearMigration");
+					
+					PlayerPrefs.Save ();
+					DataContainer<Root>.Data.quests[i].record.isClear = true;
+					DataContainer<Root>.Data.quests[i].SaveContext();
+					
+					PlayerPrefs.DeleteKey("save_assert_key");
+					
+					PlayerPrefs.Save ();
+				}
+				else if (levelclear == false && questclear == true)
+				{
+					DataContainer<Root>.Data.quests[i].record.isClear = false;
+					DataContainer<Root>.Data.quests[i].record.isRecive = false;
+					DataContainer<Root>.Data.quests[i].record.isClearAnimation = false;
+				}
+			}
+		}
+	}
+	
+	static void QuestPackageClearMigration()
+	{
+		for (int i=0; i<DataContainer<Root>.Data.quests.Length; i++)
+		{
+			// 퀘스트 고치기 - Package clear
+			if (DataContainer<Root>.Data.quests[i].successmethod.Equals("packageclear"))
+			{
+				string[] splitCleartarget = DataContainer<Root>.Data.quests[i].cleartarget.Split(',');
+				
+				int packageindex = Array.FindIndex(DataContainer<Root>.Data.packages, (item) => item.name.Equals(splitCleartarget[0]));
+				
+				bool levelclear = DataContainer<Root>.Data.packages[packageindex].record.isClear;
+				bool questclear = DataContainer<Root>.Data.quests[i].record.isClear;
+				
+				if (levelclear == true && questclear == false)
+				{
+					Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
+					PlayerPrefs.SetString("save_assert_key", "DataMigration.QuestPackageClearMigration");
+					
+					PlayerPrefs.Save ();
+					DataContainer<Root>.Data.quests[i].record.isClear = true;
+					DataContainer<Root>.Data.quests[i].SaveContext();
+					
+					PlayerPrefs.DeleteKey("save_assert_key");
+					
+					PlayerPrefs.Save ();
+				}
+				else if (levelclear == false && questclear == true)
+				{
+					DataContainer<Root>.Data.quests[i].record.isClear = false;
+					DataContainer<Root>.Data.quests[i].record.isRecive = false;
+					DataContainer<Root>.Data.quests[i].record.isClearAnimation = false;
+				}
+			}
+		}
+	}
+	
+	static void QuestFiveStarMigration()
+	{
+		for (int i=0; i<DataContainer<Root>.Data.quests.Length; i++)
+		{
+			// 퀘스트 고치기 - 5 Star
+			if (DataContainer<Root>.Data.quests[i].successmethod.Equals("fivestar"))
+			{
+				if (DataContainer<Root>.Data.tutorialdata.record.isOpendReview == true && DataContainer<Root>.Data.quests[i].record.isClear == false)
+				{
+					Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
+					PlayerPrefs.SetString("save_assert_key", "DataMigration.QuestFiveStarMigration");
+					
+					PlayerPrefs.Save ();
+					DataContainer<Root>.Data.quests[i].record.isClear = true;
+					DataContainer<Root>.Data.quests[i].SaveContext();
+					
+					PlayerPrefs.DeleteKey("save_assert_key");
+					
+					PlayerPrefs.Save ();
+				}
+				else if (DataContainer<Root>.Data.tutorialdata.record.isOpendReview == false && DataContainer<Root>.Data.quests[i].record.isClear == true)
+				{
+					DataContainer<Root>.Data.quests[i].record.isClear = false;
+					DataContainer<Root>.Data.quests[i].record.isRecive = false;
+					DataContainer<Root>.Data.quests[i].record.isClearAnimation = false;
+				}
+				
+				break;
+			}
+		}
+	}
+	
+	static void QuestCommonMigration(string questName, int questCount)
+	{
+		int questcount = questCount;
+		
+		for (int i=0; i<DataContainer<Root>.Data.quests.Length; i++)
+		{
+			// 퀘스트 고치기
+			if (DataContainer<Root>.Data.quests[i].successmethod.Equals(questName))
+			{
+				string[] splitCleartarget = DataContainer<Root>.Data.quests[i].cleartarget.Split(',');
+				
+				if (questcount >= Convert.ToInt32(splitCleartarget[0]) && DataContainer<Root>.Data.quests[i].record.isClear == false)
+				{
+					Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
+					PlayerPrefs.SetString("save_assert_key", "DataMigration.QuestCommonMigration");
+					
+					PlayerPrefs.Save ();
+					DataContainer<Root>.Data.quests[i].record.isClear = true;
+					DataContainer<Root>.Data.quests[i].SaveContext();
+
+					PlayerPrefs.DeleteKey("save_assert_key");
+					
+					PlayerPrefs.Save ();
+				}
+				else if (questcount < Convert.ToInt32(splitCleartarget[0]) && DataContainer<Root>.Data.quests[i].record.isClear == true)
+				{
+					DataContainer<Root>.Data.quests[i].record.isClear = false;
+					DataContainer<Root>.Data.quests[i].record.isRecive = false;
+					DataContainer<Root>.Data.quests[i].record.isClearAnimation = false;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlannerBuild : SingletonMonoBehaviour<PlannerBuild>
+{
+    public int updateNumber = 0;
+}

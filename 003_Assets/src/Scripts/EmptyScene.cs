@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EmptyScene : MonoBehaviour {
+	void Start () {
+		Application.LoadLevel ("Loading");
+	}
+}
