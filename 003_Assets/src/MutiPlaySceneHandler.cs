@@ -1,6 +1,7 @@
 using UnityEngine;
 using PriveLio;
 using PriveLio.MultiPlayer;
+using Diagnostics = PriveLio.Diagnostics;
 using System.Collections.Generic;
 using System;
 
@@ -229,7 +230,7 @@ public class MultiPlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             else
             {
                 InitMapInfo();
-                puzzleCtrl.LoadLevel(levelDatas[currentLevelCount]);
+                puzzleCtrl.LoadLevel(levelDatas[currentLevelCount], false);
             }                
         }
         else
@@ -304,7 +305,7 @@ public class MultiPlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
                         MyMatch.ReMatch(true, OnReMatch);
                     }
-                    else if (result == MultiPlayResultPopupHandler.RESULT.CANCEL)
+                    else if (result == MultiPlayResultPopupHandler.RESULT.CLOSE)
                     {
                         Scene.ChangeTo("IntroScene");
                     }
@@ -400,7 +401,7 @@ public class MultiPlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         opp = user.userData as MatchUser;
         scoreCtrl.SetOpponentInfo(opp);
         InitMapInfo();
-        puzzleCtrl.LoadLevel(levelDatas[currentLevelCount]);
+        puzzleCtrl.LoadLevel(levelDatas[currentLevelCount], false);
         miniMapCtrl.LoadLevel(levelDatas[currentLevelCount]);
         scoreCtrl.UpdateTrophy(currentLevelCount, oppCurrentLevelCount);
 

@@ -41,8 +41,8 @@ public class ReviewPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
         PlayerPrefs.SetString("save_assert_key", "ReviewPopupHandler.OnClickOk");
         PlayerPrefs.Save();
-        DataContainer<Root>.Data.tutorialdata.record.isOpendReview = true;
-        DataContainer<Root>.Data.tutorialdata.SaveContext();
+        DataContainer<Data.Root>.Data.tutorialdata.record.isOpendReview = true;
+        DataContainer<Data.Root>.Data.tutorialdata.SaveContext();
         PlayerPrefs.DeleteKey("save_assert_key");
         PlayerPrefs.Save();
 
@@ -59,8 +59,8 @@ public class ReviewPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
         PlayerPrefs.SetString("save_assert_key", "ReviewPopupHandler.OnClickMail");
         PlayerPrefs.Save();
-        DataContainer<Root>.Data.tutorialdata.record.isOpendReviewMail = true;
-        DataContainer<Root>.Data.tutorialdata.SaveContext();
+        DataContainer<Data.Root>.Data.tutorialdata.record.isOpendReviewMail = true;
+        DataContainer<Data.Root>.Data.tutorialdata.SaveContext();
         PlayerPrefs.DeleteKey("save_assert_key");
         PlayerPrefs.Save();
 

@@ -44,7 +44,7 @@ public class RotateTutorialPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
     public void OnEnterPopup(object param)
     {
-        if (DataContainer<Root>.Data.tutorialdata.record.isFirstRotate == true)
+        if (DataContainer<Data.Root>.Data.tutorialdata.record.isFirstRotate == true)
         {
             okButton.SetActive(false);
         }
@@ -56,8 +56,8 @@ public class RotateTutorialPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
         PlayerPrefs.SetString("save_assert_key", "RotateTutorialPopupHandler.OnEnterPopup");
         PlayerPrefs.Save();
-        DataContainer<Root>.Data.tutorialdata.record.isFirstRotate = false;
-        DataContainer<Root>.Data.tutorialdata.SaveContext();
+        DataContainer<Data.Root>.Data.tutorialdata.record.isFirstRotate = false;
+        DataContainer<Data.Root>.Data.tutorialdata.SaveContext();
         PlayerPrefs.DeleteKey("save_assert_key");
         PlayerPrefs.Save();
 

@@ -27,7 +27,7 @@ public class RotateUnLockPackagePopupHandler : MonoBehaviour, IPopupWnd, IHandle
 		itemPrice.Commit();
 		itemPrice.SetTextScale(7);
 
-		starCount.text = string.Format("{0}", SingletonMonoBehaviour<Director>.Instance.rotateUnlockCount - DataContainer<Root>.Data.StarCount());
+		starCount.text = string.Format("{0}", SingletonMonoBehaviour<Director>.Instance.rotateUnlockCount - DataContainer<Data.Root>.Data.StarCount());
 		starCount.Commit ();
 	}
 		

@@ -75,13 +75,13 @@ public class SettingPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
     private void OnClickSettingBgm()
     {
-        DataContainer<Root>.Data.options.record.bgm = !DataContainer<Root>.Data.options.record.bgm;
+        DataContainer<Data.Root>.Data.options.record.bgm = !DataContainer<Data.Root>.Data.options.record.bgm;
         BMSoundHelper.EnableBGM = !BMSoundHelper.EnableBGM;
 
         Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
         PlayerPrefs.SetString("save_assert_key", "SettingPopupHandler.OnClickSettingBgm");
         PlayerPrefs.Save();
-        DataContainer<Root>.Data.options.SaveContext();
+        DataContainer<Data.Root>.Data.options.SaveContext();
         PlayerPrefs.DeleteKey("save_assert_key");
         PlayerPrefs.Save();
 
@@ -93,13 +93,13 @@ public class SettingPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
     private void OnClickSettingSfx()
     {
-        DataContainer<Root>.Data.options.record.sfx = !DataContainer<Root>.Data.options.record.sfx;
+        DataContainer<Data.Root>.Data.options.record.sfx = !DataContainer<Data.Root>.Data.options.record.sfx;
         BMSoundHelper.EnableSFX = !BMSoundHelper.EnableSFX;
 
         Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
         PlayerPrefs.SetString("save_assert_key", "SettingPopupHandler.OnClickSettingSfx");
         PlayerPrefs.Save();
-        DataContainer<Root>.Data.options.SaveContext();
+        DataContainer<Data.Root>.Data.options.SaveContext();
         PlayerPrefs.DeleteKey("save_assert_key");
         PlayerPrefs.Save();
 
@@ -112,16 +112,16 @@ public class SettingPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     private void OnClickNotice()
     {
 		BMSoundHelper.Play("se_btnclick");
-        DataContainer<Root>.Data.options.record.notice = !DataContainer<Root>.Data.options.record.notice;
+        DataContainer<Data.Root>.Data.options.record.notice = !DataContainer<Data.Root>.Data.options.record.notice;
 
         Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
         PlayerPrefs.SetString("save_assert_key", "SettingPopupHandler.OnClickNotice");
         PlayerPrefs.Save();
-        DataContainer<Root>.Data.options.SaveContext();
+        DataContainer<Data.Root>.Data.options.SaveContext();
         PlayerPrefs.DeleteKey("save_assert_key");
         PlayerPrefs.Save();
 
-        if (DataContainer<Root>.Data.options.record.notice == true)
+        if (DataContainer<Data.Root>.Data.options.record.notice == true)
         {
             BlockAlarm.RegisterAlarm();
         }
@@ -154,8 +154,8 @@ public class SettingPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	private void OnClickConserveBattery()
 	{
 		BMSoundHelper.Play ("se_btnclick");
-        DataContainer<Root>.Data.options.record.conserveBattery = !DataContainer<Root>.Data.options.record.conserveBattery;
-        DataContainer<Root>.Data.options.SaveContext();
+        DataContainer<Data.Root>.Data.options.record.conserveBattery = !DataContainer<Data.Root>.Data.options.record.conserveBattery;
+        DataContainer<Data.Root>.Data.options.SaveContext();
         SingletonMonoBehaviour<Director>.Instance.ConserveBatterySetting();
         SetBtn();
 	}
@@ -167,20 +167,20 @@ public class SettingPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 	private void SetBtn()
 	{
-		bgm.spriteName 		= (DataContainer<Root>.Data.options.record.bgm) 		? "btn_pink" : "btn_gray";
-		sfx.spriteName 		= (DataContainer<Root>.Data.options.record.sfx) 		? "btn_pink" : "btn_gray";
-		notice.spriteName 	= (DataContainer<Root>.Data.options.record.notice) 		? "btn_pink" : "btn_gray";
-		battery.spriteName 	= (DataContainer<Root>.Data.options.record.conserveBattery) ? "btn_pink" : "btn_gray";
+		bgm.spriteName 		= (DataContainer<Data.Root>.Data.options.record.bgm) 		? "btn_pink" : "btn_gray";
+		sfx.spriteName 		= (DataContainer<Data.Root>.Data.options.record.sfx) 		? "btn_pink" : "btn_gray";
+		notice.spriteName 	= (DataContainer<Data.Root>.Data.options.record.notice) 		? "btn_pink" : "btn_gray";
+		battery.spriteName 	= (DataContainer<Data.Root>.Data.options.record.conserveBattery) ? "btn_pink" : "btn_gray";
 
-		bgmIcon.spriteName = (DataContainer<Root>.Data.options.record.bgm) ? "icon_bgm_on" : "icon_bgm_off";
-		sfxIcon.spriteName = (DataContainer<Root>.Data.options.record.sfx) ? "icon_sfx_on" : "icon_sfx_off";
-		noticeIcon.spriteName = (DataContainer<Root>.Data.options.record.notice) ? "icon_noti_on" : "icon_noti_off";
-		batteryIcon.spriteName = (DataContainer<Root>.Data.options.record.conserveBattery) ? "icon_battery_on" : "icon_battery_off";
+		bgmIcon.spriteName = (DataContainer<Data.Root>.Data.options.record.bgm) ? "icon_bgm_on" : "icon_bgm_off";
+		sfxIcon.spriteName = (DataContainer<Data.Root>.Data.options.record.sfx) ? "icon_sfx_on" : "icon_sfx_off";
+		noticeIcon.spriteName = (DataContainer<Data.Root>.Data.options.record.notice) ? "icon_noti_on" : "icon_noti_off";
+		batteryIcon.spriteName = (DataContainer<Data.Root>.Data.options.record.conserveBattery) ? "icon_battery_on" : "icon_battery_off";
 
-		bgmLabel.spriteName = (DataContainer<Root>.Data.options.record.bgm) ? "icn_on" : "icn_off" ;
-		sfxLabel.spriteName = (DataContainer<Root>.Data.options.record.sfx) ? "icn_on" : "icn_off" ;
-		noticeLabel.spriteName = (DataContainer<Root>.Data.options.record.notice) ? "icn_on" : "icn_off" ;
-		batteryLabel.spriteName = (DataContainer<Root>.Data.options.record.conserveBattery) ? "icn_on" : "icn_off" ;
+		bgmLabel.spriteName = (DataContainer<Data.Root>.Data.options.record.bgm) ? "icn_on" : "icn_off" ;
+		sfxLabel.spriteName = (DataContainer<Data.Root>.Data.options.record.sfx) ? "icn_on" : "icn_off" ;
+		noticeLabel.spriteName = (DataContainer<Data.Root>.Data.options.record.notice) ? "icn_on" : "icn_off" ;
+		batteryLabel.spriteName = (DataContainer<Data.Root>.Data.options.record.conserveBattery) ? "icn_on" : "icn_off" ;
 		
 		facebookBG.spriteName = (PlayerPrefs.HasKey("DATASYNC_FB_USERID")) ? "btn_blue_s" : "btn_gray";
 		facebookIcon.spriteName = (PlayerPrefs.HasKey("DATASYNC_FB_USERID")) ? "datasync" : "disconnect";

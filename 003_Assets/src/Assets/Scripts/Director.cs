@@ -220,7 +220,7 @@ public class Director : SingletonMonoBehaviour<Director>
         if ( !string.IsNullOrEmpty(adMobId) )
         {
             AdsVolume.Initialize(adMobId);
-            AdsVolume.SetAdsMuted(!DataContainer<Root>.Data.options.record.bgm);
+            AdsVolume.SetAdsMuted(!DataContainer<Data.Root>.Data.options.record.bgm);
         }
 
         BannerAnchorBridge.CheckChangingAnchor(this, 2.5f);
@@ -349,7 +349,7 @@ public class Director : SingletonMonoBehaviour<Director>
 
     public void BGMSetting(bool setAdVolume = false)
     {
-        if (DataContainer<Root>.Data.options.record.bgm)
+        if (DataContainer<Data.Root>.Data.options.record.bgm)
         {
             string bgmName = string.Format("{0}_{1}", this.bgmName, BMThemeHelper.ThemeName);
             BMSoundHelper.PlayBGM(bgmName);
@@ -361,13 +361,13 @@ public class Director : SingletonMonoBehaviour<Director>
 
         if ( setAdVolume ) {
 
-            AdsVolume.SetAdsMuted(!DataContainer<Root>.Data.options.record.bgm);
+            AdsVolume.SetAdsMuted(!DataContainer<Data.Root>.Data.options.record.bgm);
         }
     }
 
     public void SFXSetting()
     {
-        volumeRate = DataContainer<Root>.Data.options.record.sfx ? 1 : 0;
+        volumeRate = DataContainer<Data.Root>.Data.options.record.sfx ? 1 : 0;
     }
 
     public void ThemeSetting()
@@ -377,7 +377,7 @@ public class Director : SingletonMonoBehaviour<Director>
 
     public void ConserveBatterySetting()
     {
-        if (DataContainer<Root>.Data.options.record.conserveBattery)
+        if (DataContainer<Data.Root>.Data.options.record.conserveBattery)
         {
             Application.targetFrameRate = 30;
             ActiveThemeAnimationItem(false);
@@ -409,10 +409,10 @@ public class Director : SingletonMonoBehaviour<Director>
 
     void SetLevelNumber()
     {
-        for (int departmentIndex = 0; departmentIndex < DataContainer<Root>.Data.packages.Length; departmentIndex++)
+        for (int departmentIndex = 0; departmentIndex < DataContainer<Data.Root>.Data.packages.Length; departmentIndex++)
         {
-            for (int levelIndex = 0; levelIndex < DataContainer<Root>.Data.packages[departmentIndex].levels.Length; levelIndex++)
-                DataContainer<Root>.Data.packages[departmentIndex].levels[levelIndex].num = levelIndex;
+            for (int levelIndex = 0; levelIndex < DataContainer<Data.Root>.Data.packages[departmentIndex].levels.Length; levelIndex++)
+                DataContainer<Data.Root>.Data.packages[departmentIndex].levels[levelIndex].num = levelIndex;
         }
     }
     

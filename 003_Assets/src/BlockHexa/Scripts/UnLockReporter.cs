@@ -11,9 +11,9 @@ public static class UnLockReporter
 	{
         if(package.unLockCondition.Equals("packageClear"))
         {
-            Int32 index = Array.FindIndex(DataContainer<Root>.Data.packages, item => item.name.Equals(package.unLockTarget));
+            Int32 index = Array.FindIndex(DataContainer<Data.Root>.Data.packages, item => item.name.Equals(package.unLockTarget));
 
-            if (DataContainer<Root>.Data.packages[index].record.isClear)
+            if (DataContainer<Data.Root>.Data.packages[index].record.isClear)
                 return true;
         }
 

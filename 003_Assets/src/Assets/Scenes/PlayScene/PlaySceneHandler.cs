@@ -10,6 +10,7 @@ using DefaultCompany.BM_BlockPuzzle;
 using Firebase.Analytics;
 using Holoville.HOTween;
 using BMCommon;
+using DataContainer = DataContainer<Data.Root>;
 
 public class PlaySceneHandler : MonoBehaviour, IGameScene
 {

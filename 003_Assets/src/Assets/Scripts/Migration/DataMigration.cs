@@ -12,16 +12,16 @@ public static class DataMigration
 	{
 		bool questMigrationComplete = PlayerPrefs.HasKey("QuestMigration1.0.5");
 		
-		if (DataContainer<Root>.Data.options.record.currentVersion.Equals("1.0.5") && !questMigrationComplete)
+		if (DataContainer<Data.Root>.Data.options.record.currentVersion.Equals("1.0.5") && !questMigrationComplete)
 		{
 			QuestClearMigration();
 			QuestPackageClearMigration();
 			QuestFiveStarMigration();
 			
 			// 총 이동 카운트
-			QuestCommonMigration("move", DataContainer<Root>.Data.userdata.record.allMoveCount);
-			QuestCommonMigration("crown", DataContainer<Root>.Data.PackageClearCount());
-			QuestCommonMigration("quest", DataContainer<Root>.Data.QuestClearCount());
+			QuestCommonMigration("move", DataContainer<Data.Root>.Data.userdata.record.allMoveCount);
+			QuestCommonMigration("crown", DataContainer<Data.Root>.Data.PackageClearCount());
+			QuestCommonMigration("quest", DataContainer<Data.Root>.Data.QuestClearCount());
 			
 			
 			PlayerPrefs.SetString("QuestMigration1.0.5", "true");
@@ -31,17 +31,17 @@ public static class DataMigration
 	
 	static void QuestClearMigration()
 	{
-		for (int i=0; i<DataContainer<Root>.Data.quests.Length; i++)
+		for (int i=0; i<DataContainer<Data.Root>.Data.quests.Length; i++)
 		{
 			// 퀘스트 고치기 - Clear
-			if (DataContainer<Root>.Data.quests[i].successmethod.Equals("clear"))
+			if (DataContainer<Data.Root>.Data.quests[i].successmethod.Equals("clear"))
 			{
-				string[] splitCleartarget = DataContainer<Root>.Data.quests[i].cleartarget.Split(',');
+				string[] splitCleartarget = DataContainer<Data.Root>.Data.quests[i].cleartarget.Split(',');
 				
-				int packageindex = Array.FindIndex(DataContainer<Root>.Data.packages, (item) => item.name.Equals(splitCleartarget[0]));
+				int packageindex = Array.FindIndex(DataContainer<Data.Root>.Data.packages, (item) => item.name.Equals(splitCleartarget[0]));
 				
-				bool levelclear = DataContainer<Root>.Data.packages[packageindex].levels[Convert.ToInt32(splitCleartarget[1]) - 1].record.isClear;
-				bool questclear = DataContainer<Root>.Data.quests[i].record.isClear;
+				bool levelclear = DataContainer<Data.Root>.Data.packages[packageindex].levels[Convert.ToInt32(splitCleartarget[1]) - 1].record.isClear;
+				bool questclear = DataContainer<Data.Root>.Data.quests[i].record.isClear;
 				
 				if (levelclear == true && questclear == false)
 				{
@@ -49,8 +49,8 @@ public static class DataMigration
 					PlayerPrefs.SetString("save_assert_key", "DataMigration.QuestClearMigration");
 					
 					PlayerPrefs.Save ();
-					DataContainer<Root>.Data.quests[i].record.isClear = true;
-					DataContainer<Root>.Data.quests[i].SaveContext();
+					DataContainer<Data.Root>.Data.quests[i].record.isClear = true;
+					DataContainer<Data.Root>.Data.quests[i].SaveContext();
 					
 					PlayerPrefs.DeleteKey("save_assert_key");
 					
@@ -58,9 +58,9 @@ public static class DataMigration
 				}
 				else if (levelclear == false && questclear == true)
 				{
-					DataContainer<Root>.Data.quests[i].record.isClear = false;
-					DataContainer<Root>.Data.quests[i].record.isRecive = false;
-					DataContainer<Root>.Data.quests[i].record.isClearAnimation = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isClear = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isRecive = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isClearAnimation = false;
 				}
 			}
 		}
@@ -68,17 +68,17 @@ public static class DataMigration
 	
 	static void QuestPackageClearMigration()
 	{
-		for (int i=0; i<DataContainer<Root>.Data.quests.Length; i++)
+		for (int i=0; i<DataContainer<Data.Root>.Data.quests.Length; i++)
 		{
 			// 퀘스트 고치기 - Package clear
-			if (DataContainer<Root>.Data.quests[i].successmethod.Equals("packageclear"))
+			if (DataContainer<Data.Root>.Data.quests[i].successmethod.Equals("packageclear"))
 			{
-				string[] splitCleartarget = DataContainer<Root>.Data.quests[i].cleartarget.Split(',');
+				string[] splitCleartarget = DataContainer<Data.Root>.Data.quests[i].cleartarget.Split(',');
 				
-				int packageindex = Array.FindIndex(DataContainer<Root>.Data.packages, (item) => item.name.Equals(splitCleartarget[0]));
+				int packageindex = Array.FindIndex(DataContainer<Data.Root>.Data.packages, (item) => item.name.Equals(splitCleartarget[0]));
 				
-				bool levelclear = DataContainer<Root>.Data.packages[packageindex].record.isClear;
-				bool questclear = DataContainer<Root>.Data.quests[i].record.isClear;
+				bool levelclear = DataContainer<Data.Root>.Data.packages[packageindex].record.isClear;
+				bool questclear = DataContainer<Data.Root>.Data.quests[i].record.isClear;
 				
 				if (levelclear == true && questclear == false)
 				{
@@ -86,8 +86,8 @@ public static class DataMigration
 					PlayerPrefs.SetString("save_assert_key", "DataMigration.QuestPackageClearMigration");
 					
 					PlayerPrefs.Save ();
-					DataContainer<Root>.Data.quests[i].record.isClear = true;
-					DataContainer<Root>.Data.quests[i].SaveContext();
+					DataContainer<Data.Root>.Data.quests[i].record.isClear = true;
+					DataContainer<Data.Root>.Data.quests[i].SaveContext();
 					
 					PlayerPrefs.DeleteKey("save_assert_key");
 					
@@ -95,9 +95,9 @@ public static class DataMigration
 				}
 				else if (levelclear == false && questclear == true)
 				{
-					DataContainer<Root>.Data.quests[i].record.isClear = false;
-					DataContainer<Root>.Data.quests[i].record.isRecive = false;
-					DataContainer<Root>.Data.quests[i].record.isClearAnimation = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isClear = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isRecive = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isClearAnimation = false;
 				}
 			}
 		}
@@ -105,29 +105,29 @@ public static class DataMigration
 	
 	static void QuestFiveStarMigration()
 	{
-		for (int i=0; i<DataContainer<Root>.Data.quests.Length; i++)
+		for (int i=0; i<DataContainer<Data.Root>.Data.quests.Length; i++)
 		{
 			// 퀘스트 고치기 - 5 Star
-			if (DataContainer<Root>.Data.quests[i].successmethod.Equals("fivestar"))
+			if (DataContainer<Data.Root>.Data.quests[i].successmethod.Equals("fivestar"))
 			{
-				if (DataContainer<Root>.Data.tutorialdata.record.isOpendReview == true && DataContainer<Root>.Data.quests[i].record.isClear == false)
+				if (DataContainer<Data.Root>.Data.tutorialdata.record.isOpendReview == true && DataContainer<Data.Root>.Data.quests[i].record.isClear == false)
 				{
 					Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
 					PlayerPrefs.SetString("save_assert_key", "DataMigration.QuestFiveStarMigration");
 					
 					PlayerPrefs.Save ();
-					DataContainer<Root>.Data.quests[i].record.isClear = true;
-					DataContainer<Root>.Data.quests[i].SaveContext();
+					DataContainer<Data.Root>.Data.quests[i].record.isClear = true;
+					DataContainer<Data.Root>.Data.quests[i].SaveContext();
 					
 					PlayerPrefs.DeleteKey("save_assert_key");
 					
 					PlayerPrefs.Save ();
 				}
-				else if (DataContainer<Root>.Data.tutorialdata.record.isOpendReview == false && DataContainer<Root>.Data.quests[i].record.isClear == true)
+				else if (DataContainer<Data.Root>.Data.tutorialdata.record.isOpendReview == false && DataContainer<Data.Root>.Data.quests[i].record.isClear == true)
 				{
-					DataContainer<Root>.Data.quests[i].record.isClear = false;
-					DataContainer<Root>.Data.quests[i].record.isRecive = false;
-					DataContainer<Root>.Data.quests[i].record.isClearAnimation = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isClear = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isRecive = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isClearAnimation = false;
 				}
 				
 				break;
@@ -139,31 +139,31 @@ public static class DataMigration
 	{
 		int questcount = questCount;
 		
-		for (int i=0; i<DataContainer<Root>.Data.quests.Length; i++)
+		for (int i=0; i<DataContainer<Data.Root>.Data.quests.Length; i++)
 		{
 			// 퀘스트 고치기
-			if (DataContainer<Root>.Data.quests[i].successmethod.Equals(questName))
+			if (DataContainer<Data.Root>.Data.quests[i].successmethod.Equals(questName))
 			{
-				string[] splitCleartarget = DataContainer<Root>.Data.quests[i].cleartarget.Split(',');
+				string[] splitCleartarget = DataContainer<Data.Root>.Data.quests[i].cleartarget.Split(',');
 				
-				if (questcount >= Convert.ToInt32(splitCleartarget[0]) && DataContainer<Root>.Data.quests[i].record.isClear == false)
+				if (questcount >= Convert.ToInt32(splitCleartarget[0]) && DataContainer<Data.Root>.Data.quests[i].record.isClear == false)
 				{
 					Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
 					PlayerPrefs.SetString("save_assert_key", "DataMigration.QuestCommonMigration");
 					
 					PlayerPrefs.Save ();
-					DataContainer<Root>.Data.quests[i].record.isClear = true;
-					DataContainer<Root>.Data.quests[i].SaveContext();
+					DataContainer<Data.Root>.Data.quests[i].record.isClear = true;
+					DataContainer<Data.Root>.Data.quests[i].SaveContext();
 
 					PlayerPrefs.DeleteKey("save_assert_key");
 					
 					PlayerPrefs.Save ();
 				}
-				else if (questcount < Convert.ToInt32(splitCleartarget[0]) && DataContainer<Root>.Data.quests[i].record.isClear == true)
+				else if (questcount < Convert.ToInt32(splitCleartarget[0]) && DataContainer<Data.Root>.Data.quests[i].record.isClear == true)
 				{
-					DataContainer<Root>.Data.quests[i].record.isClear = false;
-					DataContainer<Root>.Data.quests[i].record.isRecive = false;
-					DataContainer<Root>.Data.quests[i].record.isClearAnimation = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isClear = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isRecive = false;
+					DataContainer<Data.Root>.Data.quests[i].record.isClearAnimation = false;
 				}
 			}
 		}

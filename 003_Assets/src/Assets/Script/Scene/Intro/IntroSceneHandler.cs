@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using PriveLio;
 using PriveLio.Diagnostics;
-using PriveLio.ControlCenter;
+using static PriveLio.ControlCenter;
 using UnityEngine;
-using DataBuilder;
+using static DataBuilder;
 using PriveLio.Store;
 using PriveLio.Context;
 

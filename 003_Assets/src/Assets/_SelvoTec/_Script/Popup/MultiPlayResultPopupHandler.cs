@@ -58,7 +58,7 @@ public class MultiPlayResultPopupHandler : MonoBehaviour, IPopupWnd {
         {
             win.SetActive(true);
             lose.SetActive(false);
-            DataContainer<Root>.Data.userdata.record.multiPlayWinCount++;
+            DataContainer<Data.Root>.Data.userdata.record.multiPlayWinCount++;
 
             me.win++;
             opp.lose++;
@@ -68,7 +68,7 @@ public class MultiPlayResultPopupHandler : MonoBehaviour, IPopupWnd {
         {
             win.SetActive(false);
             lose.SetActive(true);
-            DataContainer<Root>.Data.userdata.record.multiPlayLoseCount++;
+            DataContainer<Data.Root>.Data.userdata.record.multiPlayLoseCount++;
 
             me.lose++;
             opp.win++;
@@ -79,7 +79,7 @@ public class MultiPlayResultPopupHandler : MonoBehaviour, IPopupWnd {
         PlayerPrefs.SetString("save_assert_key", "MultiPlayResultPopupHandler.OnEnterPopup");
         PlayerPrefs.Save();
 
-        DataContainer<Root>.Data.userdata.SaveContext();
+        DataContainer<Data.Root>.Data.userdata.SaveContext();
 
         PlayerPrefs.DeleteKey("save_assert_key");
         PlayerPrefs.Save();

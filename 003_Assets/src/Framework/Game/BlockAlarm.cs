@@ -1,0 +1,35 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The daily attendance reward and its reminder alarm.
+/// </summary>
+public static class BlockAlarm
+{
+    /// <summary>Whether a reminder of tomorrow's reward is set.</summary>
+    public static bool IsRegistered { get; private set; }
+
+    /// <summary>
+    /// True once per new day: until the attendance popup has paid today's reward (it saves the day it
+    /// paid as REWARD_TIME).
+    /// </summary>
+    public static bool IsValidDailyReward()
+    {
+        DateTime last;
+        string time = PlayerPrefs.GetString("REWARD_TIME", "NONE");
+        if (time.Equals("NONE") || !DateTime.TryParse(time, out last))
+            return true;
+
+        return DateTime.Now.Date > last.Date;
+    }
+
+    public static void RegisterAlarm()
+    {
+        IsRegistered = true;
+    }
+
+    public static void AllUnRegister()
+    {
+        IsRegistered = false;
+    }
+}

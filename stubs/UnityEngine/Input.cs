@@ -1,0 +1,84 @@
+// Stand-in for Unity's UnityEngine.Input: mouse, touch and keys set from outside (the Player, tests).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0,
+        Escape = 27,
+        Mouse0 = 323,
+        Mouse1 = 324,
+        Mouse2 = 325,
+    }
+
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled,
+    }
+
+    public struct Touch
+    {
+        public Vector2 position;
+        public TouchPhase phase;
+    }
+
+    // A change made between frames shows during the next frame (Engine.Frame + 1): Down, Up, a pressed key, a move.
+    public static class Input
+    {
+        static bool mouse;
+        static int downFrame = -1, upFrame = -1, moveFrame = -1;
+        static readonly Dictionary<KeyCode, int> keyFrames = new Dictionary<KeyCode, int>();
+
+        public static bool multiTouchEnabled { get; set; }
+        public static Vector3 mousePosition { get; private set; }
+
+        // The mouse (button 0, also seen as one touch) at a screen point, pressed or not.
+        public static void SetMouse(Vector3 position, bool down)
+        {
+            int next = Engine.Frame + 1;
+            if (position != mousePosition)
+            {
+                moveFrame = next;
+            }
+            if (down != mouse)
+            {
+                if (down)
+                {
+                    downFrame = next;
+                }
+                else
+                {
+                    upFrame = next;
+                }
+            }
+            mousePosition = position;
+            mouse = down;
+        }
+
+        // A key pressed and released in the next frame (e.g. KeyCode.Escape, the Android back key).
+        public static void PressKey(KeyCode key)
+        {
+            keyFrames[key] = Engine.Frame + 1;
+        }
+
+        public static bool GetMouseButton(int button) => button == 0 && (mouse || downFrame == Engine.Frame);
+        public static bool GetMouseButtonDown(int button) => button == 0 && downFrame == Engine.Frame;
+        public static bool GetMouseButtonUp(int button) => button == 0 && upFrame == Engine.Frame;
+        public static bool GetKeyDown(KeyCode key) => keyFrames.TryGetValue(key, out int f) && f == Engine.Frame;
+        public static bool GetKey(KeyCode key) => key == KeyCode.Mouse0 ? GetMouseButton(0) : GetKeyDown(key);
+
+        public static int touchCount => GetMouseButton(0) || GetMouseButtonUp(0) ? 1 : 0;
+
+        public static Touch GetTouch(int index)
+        {
+            TouchPhase phase = GetMouseButtonDown(0) ? TouchPhase.Began : GetMouseButtonUp(0) ? TouchPhase.Ended
+                : moveFrame == Engine.Frame ? TouchPhase.Moved : TouchPhase.Stationary;
+            return new Touch { position = mousePosition, phase = phase };
+        }
+    }
+}
