@@ -86,7 +86,7 @@ public static class Program
     #region Commands
     static GameObject Find(string name)
     {
-        GameObject go = GameObject.Find(name);
+        GameObject go = GameObject.Find(name) ?? GameObject.Find(name + "(Clone)");
         if (go == null)
         {
             Console.WriteLine("no active object named " + name);
@@ -193,17 +193,27 @@ public static class Program
     static string Describe(GameObject go)
     {
         var parts = new List<string>();
-        tk2dTextMesh text = go.GetComponent<tk2dTextMesh>();
+        tk2dTextMesh text = go.GetComponents<tk2dTextMesh>().FirstOrDefault();
         if (text != null && !string.IsNullOrEmpty(text.text))
         {
             parts.Add("text \"" + text.text.Replace("\n", " ") + "\"");
         }
-        tk2dBaseSprite sprite = go.GetComponent<tk2dBaseSprite>();
+        tk2dBaseSprite sprite = go.GetComponents<tk2dBaseSprite>().FirstOrDefault();
         if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
         {
             parts.Add("sprite " + sprite.spriteName);
         }
-        if (go.GetComponent<Collider>() != null)
+        UnityEngine.UI.Text label = go.GetComponents<UnityEngine.UI.Text>().FirstOrDefault();
+        if (label != null && !string.IsNullOrEmpty(label.text))
+        {
+            parts.Add("text \"" + label.text + "\"");
+        }
+        UnityEngine.UI.Toggle toggle = go.GetComponents<UnityEngine.UI.Toggle>().FirstOrDefault();
+        if (toggle != null)
+        {
+            parts.Add("toggle " + (toggle.isOn ? "on" : "off"));
+        }
+        if (go.GetComponents<Collider>().Length > 0)
         {
             parts.Add("collider");
         }

@@ -7,6 +7,12 @@ namespace UnityEngine.UI
     public class Toggle : MonoBehaviour
     {
         public bool isOn { get; set; }
+
+        // A click (the Player's tap) flips the toggle, as Unity's Toggle does.
+        void OnPointerClick()
+        {
+            isOn = !isOn;
+        }
     }
 
     public class Text : MonoBehaviour

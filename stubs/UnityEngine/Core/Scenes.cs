@@ -1,6 +1,6 @@
 // Stand-in for Unity's scene and resource loading (Application.LoadLevel/LoadLevelAsync, AsyncOperation,
 // Resources.Load): scenes and prefabs are not written, so each is a blank placeholder (see Placeholder);
-// a ScriptableObject is a new instance; missing art is null.
+// a ScriptableObject is a new instance holding its asset's values (Resources/<name>.json); missing art is null.
 using System;
 using System.Collections.Generic;
 
@@ -54,6 +54,14 @@ namespace UnityEngine
                     found = (Object)Activator.CreateInstance(typeof(T), true);
                     found.name = name;
                     Placeholder.FillFields(found, null, null, 0);
+                    // Its asset's values: the game's Resources/<name>.json, where there is one.
+                    using (var stream = typeof(Resources).Assembly.GetManifestResourceStream("Resources/" + name + ".json"))
+                    {
+                        if (stream != null)
+                        {
+                            Newtonsoft.Json.JsonConvert.PopulateObject(new System.IO.StreamReader(stream).ReadToEnd(), found);
+                        }
+                    }
                 }
                 cache[path] = found;
             }
