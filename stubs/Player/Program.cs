@@ -11,6 +11,22 @@ public static class Program
 {
     public static int Main(string[] args)
     {
+        if (args.Length > 0 && args[0] == "MakeData")
+        {
+            MakeData.Run(args.Length > 1 ? args[1] : "003_Assets/Data/Root.bytes");
+            return 0;
+        }
+        Start(args.Length > 0 ? args[0] : "EmptyScene");
+        string line;
+        while (!Application.isQuitRequested && (line = Console.ReadLine()) != null && Execute(line))
+        {
+        }
+        return 0;
+    }
+
+    /// <summary>Loads the first scene (or the one named, as pressing Play in the editor does) and runs its first frame.</summary>
+    public static void Start(string scene)
+    {
         #region Build settings
         // What the engine scenes hold, as the build settings and scene files would.
         Engine.SceneContents["Loading"] = new[] { "LoadingHandler" };
@@ -20,30 +36,27 @@ public static class Program
         Engine.PrefabContents["DataSyncNoticePopup"] = "DataSyncConnectPopupHandler";
         #endregion
 
-        Application.LoadLevel(args.Length > 0 ? args[0] : "EmptyScene");
+        Application.LoadLevel(scene);
         Engine.Step();
+    }
 
-        string line;
-        while (!Application.isQuitRequested && (line = Console.ReadLine()) != null)
+    /// <summary>Runs one typed command; false for quit.</summary>
+    public static bool Execute(string line)
+    {
+        string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#"))
         {
-            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#"))
-            {
-                continue;
-            }
-            try
-            {
-                if (!Run(words))
-                {
-                    break;
-                }
-            }
-            catch (Exception e)
-            {
-                Console.WriteLine("error: " + e.Message);
-            }
+            return true;
         }
-        return 0;
+        try
+        {
+            return Run(words);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("error: " + e.Message);
+            return true;
+        }
     }
 
     static bool Run(string[] words)
@@ -177,7 +190,10 @@ public static class Program
         Camera cam = Camera.main;
         foreach (GameObject root in Engine.Roots.Where(r => r.activeInHierarchy))
         {
-            Console.WriteLine("[" + root.name + "]");
+            Console.WriteLine("[" + root.name + "] " + string.Join(", ", root.GetComponents<MonoBehaviour>()
+                .SelectMany(b => b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(m => m.Name.StartsWith("OnClick") || m.Name.StartsWith("HandleOnClick") || m.Name == "OnEscape")
+                .Select(m => m.Name).Distinct()));
             foreach (Transform t in root.GetComponentsInChildren<Transform>())
             {
                 string what = Describe(t.gameObject);

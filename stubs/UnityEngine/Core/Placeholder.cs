@@ -219,6 +219,11 @@ namespace UnityEngine
                 Fill(c, chain);
                 made = c;
             }
+            if (go.Lookup(typeof(Camera)) != null)
+            {
+                // A camera stands where a new scene's camera does: 10 units in front of the board.
+                go.transform.localPosition = new Vector3(0f, 0f, -10f);
+            }
             go.transform.SetParent(host.transform, false);
             return made;
         }
