@@ -1,5 +1,3 @@
-// The consent scripts (Script/MobileACA) name `Platform` without `using PriveLio;`: this alias names it in every file.
-global using Platform = PriveLio.Platform;
 using System;
 using System.Globalization;
 using UnityEngine;
