@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -20,6 +22,9 @@ public static class Game
     {
         Engine.Reset();
         ResetScene();
+        // So is the overlay queue's: an overlay open when the last game ended held back every later one.
+        OverlayQue.isOpenedOverlay = false;
+        OverlayQue.ResetOverlays();
         if (!restart)
         {
             Folder = Path.Combine(Path.GetTempPath(), "bhp-tests", Guid.NewGuid().ToString("N"));
@@ -91,6 +96,78 @@ public static class Game
     {
         GameObject go = GameObject.Find(name);
         return go != null ? go.GetComponents<T>()[0] : null;
+    }
+
+    /// <summary>Plays the level of the active PuzzleCtrl (the topmost) as a player does: in rotate mode taps each piece
+    /// until it has its solution's shape, then drags it from its tray spot to its place (the first count pieces).</summary>
+    public static void Solve(int count = int.MaxValue)
+    {
+        PuzzleCtrl ctrl = UnityEngine.Object.FindObjectsOfType<PuzzleCtrl>().Last();
+        Data.Level level = Field<Data.Level>(ctrl, "currentlevel");
+        for (int i = 0; i < level.blockcount && i < count; i++)
+        {
+            BoxRootWidgetHandler root = Field<List<BoxRootWidgetHandler>>(ctrl, "boxRootWidgets")[i];
+            for (int turn = 0; turn < 6 && !SameShape(root, level.level[i]); turn++)
+            {
+                Vector3 box = Grips(ctrl, root).First();
+                Do(Drag(box, box));
+                Wait(0.3f);
+            }
+            Do(Drag(ctrl, root, BlockCoordinate.coordinate.IndexToPuzzle(level.level[i][0])));
+            Wait(0.3f);
+        }
+    }
+
+    /// <summary>The Player's drag that takes the piece from its tray spot until its first box lands on cell.</summary>
+    public static string Drag(PuzzleCtrl ctrl, BoxRootWidgetHandler root, Point cell)
+    {
+        // On a press the piece (at the drag's scale) is put with its centre over the finger, its bottom a unit above it.
+        Bounds bounds = Scene.GetRenderBound(root.gameObject);
+        Vector3 at = root.transform.position;
+        float scale = ctrl.clickObject.transform.lossyScale.x / root.transform.lossyScale.x;
+        Vector3 target = ctrl.transform.TransformPoint(BlockCoordinate.coordinate.PuzzleToWorld(cell));
+        Vector3 finger = ctrl.viewCamera.WorldToScreenPoint(new Vector3(target.x + (bounds.center.x - at.x) * scale, target.y + (bounds.min.y - at.y) * scale - 1f, 0f));
+        // The farthest grip, by way of a point above it when nearer than 100 pixels (in rotate mode that is a tap).
+        Vector3 from = Grips(ctrl, root).OrderBy(box => -Vector2.Distance(box, finger)).First();
+        return Vector2.Distance(from, finger) > 110f ? Drag(from, finger) : Drag(from, from + new Vector3(0f, 150f), finger);
+    }
+
+    // The screen points of the piece's boxes where a press takes this piece: PuzzleCtrl takes the box hit nearest
+    // its centre (the first of equals), and pieces in the tray may overlap.
+    static IEnumerable<Vector3> Grips(PuzzleCtrl ctrl, BoxRootWidgetHandler root)
+    {
+        foreach (BoxWidgetHandler box in root.boxWidgets)
+        {
+            Vector3 screen = ctrl.viewCamera.WorldToScreenPoint(box.transform.position);
+            RaycastHit[] hits = Physics.RaycastAll(ctrl.viewCamera.ScreenPointToRay(screen), 100f).Where(hit => hit.collider.CompareTag("_box")).ToArray();
+            if (hits.Aggregate((a, b) => (b.point - b.transform.position).magnitude < (a.point - a.transform.position).magnitude ? b : a).transform.parent == root.transform)
+            {
+                yield return screen;
+            }
+        }
+    }
+
+    static string Drag(params Vector3[] points)
+    {
+        return "drag" + string.Concat(points.Select(p => string.Format(System.Globalization.CultureInfo.InvariantCulture, " {0:0.#} {1:0.#}", p.x, p.y)));
+    }
+
+    // The piece's boxes lie as the solution's cells do (compared in doubled rows, where odd columns sit half a cell up).
+    static bool SameShape(BoxRootWidgetHandler root, byte[] cells)
+    {
+        Point[] solution = cells.Select(c => BlockCoordinate.coordinate.IndexToPuzzle(c)).ToArray();
+        return Enumerable.Range(0, cells.Length).All(j => root.points[j].x - root.points[0].x == solution[j].x - solution[0].x
+            && Row(root.points[j]) - Row(root.points[0]) == Row(solution[j]) - Row(solution[0]));
+    }
+
+    static int Row(Point p)
+    {
+        return p.y * 2 + (p.x & 1);
+    }
+
+    static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
     }
 
     // Scene's own state outlives the objects that Engine.Reset destroys: start each game without it.

@@ -14,9 +14,10 @@ namespace PriveLio.Store
             get { return false; }
         }
 
-        // The store app's page: nothing to open here.
+        // The store's page of the app named (this app when null), opened as a link.
         public static void OpenStore(string packageName, bool review)
         {
+            UnityEngine.Application.OpenURL("https://play.google.com/store/apps/details?id=" + (packageName ?? PriveLio.Context.BMPlatform.bundleIdentifier));
         }
     }
 }

@@ -121,15 +121,7 @@ public static class MakeData
         {
             for (int made = 0; made < b[0]; made++)
             {
-                try
-                {
-                    generator.GeneratorLevel(name, 1, b[1], b[2], b[3], b[4], b[5], b[6], b[7], 999, false, rotate, b[8] > 0, b[8], false, null);
-                }
-                catch (ArgumentOutOfRangeException)
-                {
-                    // EditGenerator fails so when it refuses a rotate level's last block (too long to turn): once more.
-                    made--;
-                }
+                generator.GeneratorLevel(name, 1, b[1], b[2], b[3], b[4], b[5], b[6], b[7], 999, false, rotate, b[8] > 0, b[8], false, null);
             }
         }
         Level[] levels = JsonReader.Deserialize<Level[]>(JsonFileSystem.Read(name + "_package"));

@@ -31,12 +31,38 @@ public static class Program
         // What the engine scenes hold, as the build settings and scene files would.
         Engine.SceneContents["Loading"] = new[] { "LoadingHandler" };
         Engine.SceneContents["play"] = new[] { "Director", "LevelSetRoot" };
-        Engine.SceneContents["EditScene"] = new[] { "EditSceneHandler" };
         // The prefab "DataSyncNoticePopup" holds DataSyncConnectPopupHandler (it checks for that name).
         Engine.PrefabContents["DataSyncNoticePopup"] = "DataSyncConnectPopupHandler";
+        // The daily puzzle popup's five buttons (Daily1..4, time attack), the clear popup's three boxes, the ten gauge bars.
+        foreach (string f in new[] { "dailys", "icons", "clearbgs", "descs", "clearTexts", "shines", "lockedIcons" })
+        {
+            Engine.ArrayLengths["DailyPuzzlePopupHandler." + f] = 5;
+        }
+        foreach (string f in new[] { "items", "boxs", "hints", "hintcounts", "particleRoots" })
+        {
+            Engine.ArrayLengths["DailyClearPopupHandler." + f] = 3;
+        }
+        Engine.ArrayLengths["PlaySceneHandler.sprGaugeForegroundArray"] = 10;
+        // The attendance popup's seven days.
+        Engine.ArrayLengths["AttendPopupHandler.daily"] = 7;
+        // The board's click curtain is saved inactive (no code ever hides it).
+        Engine.InactiveBlanks.Add("PuzzleCtrl.curtain");
+        // The tray's top and bottom (the limits of a turned piece): its six rows around initPoint's (0, 2.78).
+        Engine.BlankPositions["PuzzleCtrl.topPosition"] = new Vector3(0f, 5.7f, 0f);
+        Engine.BlankPositions["PuzzleCtrl.bottomPosition"] = new Vector3(0f, -0.14f, 0f);
+        // The theme popup's three buttons, each named after its theme (OnClickThemes takes the button's name).
+        Engine.ArrayContents["ThemePopupHandler.themes"] = new[] { "classic:BaseTheme", "easter:EasterTheme", "christmas:XmasTheme" };
         #endregion
 
-        Application.LoadLevel(scene);
+        if (scene == "EmptyScene" || Engine.SceneContents.ContainsKey(scene))
+        {
+            Application.LoadLevel(scene);
+        }
+        else
+        {
+            // A game scene (e.g. EditScene, holding EditSceneHandler) opened and played: the framework enters it.
+            Scene.ChangeTo(scene);
+        }
         Engine.Step();
     }
 
@@ -70,7 +96,7 @@ public static class Program
                 Tap(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
                 break;
             case "drag":
-                Drag(new Vector3(Number(words[1]), Number(words[2])), new Vector3(Number(words[3]), Number(words[4])));
+                Drag(words.Skip(1).Select(Number).ToArray());
                 break;
             case "back":
                 Input.PressKey(KeyCode.Escape);
@@ -81,6 +107,10 @@ public static class Program
                 break;
             case "show":
                 Show();
+                break;
+            case "push":
+                // A push message from the maker's server: push ITEM AMOUNT TEXT (shown at the next visit of the title).
+                PriveLio.ControlCenter.Deliver(new PriveLio.ControlCenter.Msg { title = "Gift", item = words[1], amount = words[2], desc = string.Join(" ", words.Skip(3)) });
                 break;
             case "quit":
                 return false;
@@ -117,15 +147,47 @@ public static class Program
         }
         MethodInfo target = go.GetComponents<MonoBehaviour>()
             .SelectMany(b => b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-            .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == (arg == null ? 0 : 1));
+            .OrderBy(m => m.GetParameters().Length)
+            .FirstOrDefault(m => m.Name == method && (m.GetParameters().Length == (arg == null ? 0 : 1) || arg == null && Sender(m) != null
+                || arg != null && m.GetParameters().Length > 1 && m.GetParameters().Length == arg.Split(' ').Length));
         if (target == null)
         {
             Console.WriteLine("no method " + method + " on " + name);
             return;
         }
-        if (arg == null)
+        if (arg == null && target.GetParameters().Length == 1)
+        {
+            // A tk2dUIItem sends itself: the tapped object's component of the parameter's type.
+            go.SendMessage(method, go.GetComponent(Sender(target)));
+        }
+        else if (arg == null)
         {
             go.SendMessage(method);
+        }
+        else if (target.GetParameters().Length > 1)
+        {
+            // An inspector button with several arguments (EditLevelConditions.ChangeLevel 1 3) calls the method itself.
+            string[] args = arg.Split(' ');
+            try
+            {
+                target.Invoke(go.GetComponent(target.DeclaringType), target.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray());
+            }
+            catch (TargetInvocationException e)
+            {
+                Engine.Errors.Add(e.InnerException);
+                Console.Error.WriteLine(e.InnerException);
+            }
+        }
+        else if (Sender(target) != null)
+        {
+            // A button of the object sends its own component: the child named ARG.
+            Transform button = go.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == arg);
+            if (button == null)
+            {
+                Console.WriteLine("no object named " + arg + " in " + name);
+                return;
+            }
+            go.SendMessage(method, button.gameObject.GetComponent(Sender(target)));
         }
         else
         {
@@ -134,16 +196,31 @@ public static class Program
         Engine.Step();
     }
 
-    static void Drag(Vector3 from, Vector3 to)
+    static Type Sender(MethodInfo m)
     {
-        Input.SetMouse(from, true);
+        ParameterInfo[] p = m.GetParameters();
+        return p.Length == 1 && typeof(Component).IsAssignableFrom(p[0].ParameterType) ? p[0].ParameterType : null;
+    }
+
+    // X1 Y1 [X Y ...] X2 Y2 [BUTTON]: pressed at the first point, moved in steps through the others, released at the last,
+    // with the mouse button (0 left, 1 right, 2 middle: EditDrawCtrl draws, erases, puts a hinder).
+    static void Drag(float[] numbers)
+    {
+        int button = numbers.Length % 2 == 1 ? (int)numbers[numbers.Length - 1] : 0;
+        Vector3 at = new Vector3(numbers[0], numbers[1]);
+        Input.SetMouse(at, true, button);
         Engine.Step();
-        for (int i = 1; i <= 10; i++)
+        for (int p = 2; p + 1 < numbers.Length; p += 2)
         {
-            Input.SetMouse(from + (to - from) * (i / 10f), true);
-            Engine.Step();
+            Vector3 from = at, to = new Vector3(numbers[p], numbers[p + 1]);
+            for (int i = 1; i <= 10; i++)
+            {
+                at = from + (to - from) * (i / 10f);
+                Input.SetMouse(at, true, button);
+                Engine.Step();
+            }
         }
-        Input.SetMouse(to, false);
+        Input.SetMouse(at, false, button);
         Engine.Step();
     }
 
@@ -187,6 +264,7 @@ public static class Program
         GameObject popup = Scene.CurrentPopup();
         Console.WriteLine("scene: " + (scene != null ? scene.name : "-") + "   popup: " + (popup != null ? popup.name : "-")
             + "   time: " + Time.time.ToString("0.0", CultureInfo.InvariantCulture));
+        Console.WriteLine("music: " + (BMSoundHelper.CurrentBGM ?? "-") + "   last link opened: " + (Application.lastOpenedURL ?? "-"));
         Camera cam = Camera.main;
         foreach (GameObject root in Engine.Roots.Where(r => r.activeInHierarchy))
         {
@@ -229,9 +307,14 @@ public static class Program
         {
             parts.Add("toggle " + (toggle.isOn ? "on" : "off"));
         }
-        if (go.GetComponents<Collider>().Length > 0)
+        if (go.GetComponents<Collider>().Any(c => !(c is BoxCollider box) || box.size != Vector3.zero))
         {
             parts.Add("collider");
+        }
+        // A board cell's art is missing: it is named.
+        if (go.GetComponents<BoardWidgetHandler>().Length + go.GetComponents<HinderWidgetHandler>().Length > 0)
+        {
+            parts.Add("cell");
         }
         return parts.Count > 0 ? string.Join(", ", parts) : null;
     }

@@ -24,10 +24,10 @@ namespace UnityEngine
         // The folder of the PlayerPrefs file.
         public static string persistentDataPath => Path.GetDirectoryName(PlayerPrefs.FilePath);
         // The last address the game asked to open (nothing is opened).
-        public static string lastOpenedURL { get; private set; }
+        public static string lastOpenedURL { get; internal set; }
 
         // Set by Quit, which also sends OnApplicationQuit once; the Player ends the session on it.
-        public static bool isQuitRequested { get; private set; }
+        public static bool isQuitRequested { get; internal set; }
 
         public static void OpenURL(string url)
         {
@@ -43,7 +43,7 @@ namespace UnityEngine
             isQuitRequested = true;
             foreach (GameObject go in new HashSet<GameObject>(Object.FindObjectsOfType<MonoBehaviour>().Select(b => b.gameObject)))
             {
-                go.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
+                go.SendMessage("OnApplicationQuit", null, SendMessageOptions.DontRequireReceiver);
             }
         }
     }

@@ -31,14 +31,15 @@ namespace UnityEngine
     public static class Input
     {
         static bool mouse;
+        static int button;
         static int downFrame = -1, upFrame = -1, moveFrame = -1;
         static readonly Dictionary<KeyCode, int> keyFrames = new Dictionary<KeyCode, int>();
 
         public static bool multiTouchEnabled { get; set; }
         public static Vector3 mousePosition { get; private set; }
 
-        // The mouse (button 0, also seen as one touch) at a screen point, pressed or not.
-        public static void SetMouse(Vector3 position, bool down)
+        // The mouse at a screen point, its button (0, also seen as one touch; 1 right, 2 middle) pressed or not.
+        public static void SetMouse(Vector3 position, bool down, int button = 0)
         {
             int next = Engine.Frame + 1;
             if (position != mousePosition)
@@ -50,6 +51,7 @@ namespace UnityEngine
                 if (down)
                 {
                     downFrame = next;
+                    Input.button = button;
                 }
                 else
                 {
@@ -66,11 +68,19 @@ namespace UnityEngine
             keyFrames[key] = Engine.Frame + 1;
         }
 
-        public static bool GetMouseButton(int button) => button == 0 && (mouse || downFrame == Engine.Frame);
-        public static bool GetMouseButtonDown(int button) => button == 0 && downFrame == Engine.Frame;
-        public static bool GetMouseButtonUp(int button) => button == 0 && upFrame == Engine.Frame;
+        // Engine.Reset starts the frame count anew: no key or button from the last game is pending.
+        internal static void Reset()
+        {
+            keyFrames.Clear();
+            mouse = false;
+            downFrame = upFrame = moveFrame = -1;
+        }
+
+        public static bool GetMouseButton(int button) => button == Input.button && (mouse || downFrame == Engine.Frame);
+        public static bool GetMouseButtonDown(int button) => button == Input.button && downFrame == Engine.Frame;
+        public static bool GetMouseButtonUp(int button) => button == Input.button && upFrame == Engine.Frame;
         public static bool GetKeyDown(KeyCode key) => keyFrames.TryGetValue(key, out int f) && f == Engine.Frame;
-        public static bool GetKey(KeyCode key) => key == KeyCode.Mouse0 ? GetMouseButton(0) : GetKeyDown(key);
+        public static bool GetKey(KeyCode key) => key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2 ? GetMouseButton(key - KeyCode.Mouse0) : GetKeyDown(key);
 
         public static int touchCount => GetMouseButton(0) || GetMouseButtonUp(0) ? 1 : 0;
 

@@ -40,7 +40,7 @@ namespace UnityEngine
                     prefs = new Dictionary<string, object>();
                     if (File.Exists(FilePath))
                     {
-                        foreach (KeyValuePair<string, JToken> p in JObject.Parse(File.ReadAllText(FilePath)))
+                        foreach (KeyValuePair<string, JToken> p in JsonConvert.DeserializeObject<JObject>(File.ReadAllText(FilePath), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }))
                         {
                             prefs[p.Key] = p.Value.Type == JTokenType.Integer ? (int)p.Value
                                 : p.Value.Type == JTokenType.Float ? (float)p.Value : (object)(string)p.Value;

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI (Toggle, Text, Image, CanvasScaler), UnityEngine.EventSystems.EventSystem
-// and Social with UnityEngine.SocialPlatforms: they hold the values set; the local user is signed in.
+// and Social with UnityEngine.SocialPlatforms: they hold the values set; Social's local user is Google Play
+// Games' (the active platform on Android).
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.UI
@@ -62,7 +63,7 @@ namespace UnityEngine
     {
         class LocalUser : ILocalUser
         {
-            public bool authenticated => true;
+            public bool authenticated => GooglePlayGames.PlayGamesPlatform.Instance.localUser.authenticated;
         }
 
         public static ILocalUser localUser { get; } = new LocalUser();

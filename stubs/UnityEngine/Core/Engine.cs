@@ -22,6 +22,15 @@ namespace UnityEngine
         public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>();
         public static int DefaultArrayLength = 4;
 
+        /// <summary>"Type.field" → what a prefab puts in an array of scripts of an abstract type: "object name:script" each.</summary>
+        public static readonly Dictionary<string, string[]> ArrayContents = new Dictionary<string, string[]>();
+
+        /// <summary>"Type.field" of GameObject blanks that the prefab saves inactive.</summary>
+        public static readonly HashSet<string> InactiveBlanks = new HashSet<string>();
+
+        /// <summary>"Type.field" of blanks → the local position the prefab saves (else the origin).</summary>
+        public static readonly Dictionary<string, Vector3> BlankPositions = new Dictionary<string, Vector3>();
+
         /// <summary>Exceptions thrown by scripts that the engine called (Unity logs them and goes on).</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
@@ -121,6 +130,9 @@ namespace UnityEngine
             Frame = 0;
             Clock = 0;
             Errors.Clear();
+            Application.isQuitRequested = false;
+            Application.lastOpenedURL = null;
+            Input.Reset();
         }
 
         internal static void Report(Exception e)

@@ -154,6 +154,17 @@ namespace UnityEngine
             {
                 return "";
             }
+            string[] contents;
+            if (t.IsArray && host != null && Engine.ArrayContents.TryGetValue(owner.Name + "." + f.Name, out contents))
+            {
+                Array array = Array.CreateInstance(element, contents.Length);
+                for (int i = 0; i < contents.Length; i++)
+                {
+                    string[] part = contents[i].Split(':');
+                    array.SetValue(Make(host, Find(part[1]), part[0], false, chain), i);
+                }
+                return array;
+            }
             if (element != null)
             {
                 int n = 0;
@@ -179,7 +190,18 @@ namespace UnityEngine
             }
             if (Fillable(t))
             {
-                return host == null ? null : Make(host, t, f.Name, true, chain);
+                object made = host == null ? null : Make(host, t, f.Name, true, chain);
+                string key = f.DeclaringType.Name + "." + f.Name;
+                if (made is GameObject go && Engine.InactiveBlanks.Contains(key))
+                {
+                    go.SetActive(false);
+                }
+                Vector3 position;
+                if (made != null && Engine.BlankPositions.TryGetValue(key, out position))
+                {
+                    ((made as GameObject) ?? ((Component)made).gameObject).transform.localPosition = position;
+                }
+                return made;
             }
             if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && depth < MaxDepth && t.GetConstructor(Type.EmptyTypes) != null)
             {
@@ -190,7 +212,7 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>A blank for a field: a script that the chain of owners or the placeholder's root already has
+        /// <summary>A blank for a field: a script (or a Camera) that the chain of owners or the placeholder's root already has
         /// (not the host itself) is referred to; a Collider sits on the host itself; anything else is a new child
         /// named after the field (a script of a type being filled already stays blank).</summary>
         static object Make(Component host, Type type, string name, bool single, List<Component> chain)
@@ -204,6 +226,16 @@ namespace UnityEngine
             if (owner != null && owner != host)
             {
                 return owner;
+            }
+            if (type == typeof(Camera))
+            {
+                // The scene's one camera: the one the placeholder has, else a new one on its root (not on a moving part).
+                Component[] cameras = chain[0].gameObject.GetComponentsInChildren(typeof(Camera), true);
+                if (cameras.Length > 0)
+                {
+                    return cameras[0];
+                }
+                host = chain[0];
             }
             if (single && typeof(Collider).IsAssignableFrom(type))
             {

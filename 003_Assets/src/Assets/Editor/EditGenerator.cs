@@ -778,6 +778,7 @@ public class EditGenerator
      */
     private Point GetStartCellPoint(int[][] _board)
     {
+        VacancyGroup(_board);
         List<Point> list = new List<Point>();
         /*  1. 가장 개수가 작은 그룹을 찾아냄 */
         int index = 0;

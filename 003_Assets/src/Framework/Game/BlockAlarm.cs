@@ -23,9 +23,10 @@ public static class BlockAlarm
         return DateTime.Now.Date > last.Date;
     }
 
+    /// <summary>Sets the reminder, if the player has notices on (the setting's switch).</summary>
     public static void RegisterAlarm()
     {
-        IsRegistered = true;
+        IsRegistered = DataContainer<Data.Root>.Data.options.record.notice;
     }
 
     public static void AllUnRegister()

@@ -188,7 +188,7 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         }
         generator.GeneratorLevel(conditions.packageName, conditions.levelCount, conditions.widthMin, conditions.widthMax, conditions.heightMin, conditions.heightMax, conditions.minBlockTile, conditions.maxBlockTile, conditions.blockCount, conditions.overlapBlockCount, conditions.isDouble, conditions.isRotate, conditions.isFake, conditions.fakeCount, isCustom, mapData, -1);
         LoadPackage(conditions.packageName);
-        level = editPackage.levels[index];
+        level = editPackage.levels[index - 1];
         LoadLevel();
         isCustom = true;
         OnClickEdit();

@@ -28,5 +28,12 @@ public class FirebaseSync : SingletonMonoBehaviour<FirebaseSync>
         PlayerPrefs.SetString("FB_TOKEN", accessToken);
 
         var credential = Firebase.Auth.FacebookAuthProvider.GetCredential(accessToken);
+        FirebaseAuth.DefaultInstance.SignInWithCredentialAsync(credential).ContinueWith(task => {
+            user = task.IsFaulted ? null : task.Result;
+            isSyncOn = user != null;
+            if (isSyncOn)
+                FirebaseDB.reference = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference;
+            callback(isSyncOn);
+        });
     }
 }
