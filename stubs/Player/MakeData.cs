@@ -100,8 +100,8 @@ public static class MakeData
                 new[] { "packageclear", "Beginner", "Beginner Crown", "Clear the Beginner package", "Scene,LevelScene,Beginner", "3" },
                 new[] { "move", "300", "Mover", "Move blocks 300 times", null, "1" },
                 new[] { "crown", "3", "Three Crowns", "Clear 3 packages", null, "3" },
-                new[] { "firstrotate", null, "Spin It", "Clear a rotate level", "Scene,LevelScene,Rotate1", "1" },
-                new[] { "firstdaily", null, "Every Day", "Clear a daily puzzle", "Popup,DailyPuzzlePopup", "1" },
+                new[] { "firstrotate", null, "Spin It", "Open the rotate mode", "Scene,LevelScene,Rotate1", "1" },
+                new[] { "firstdaily", null, "Every Day", "Open the daily puzzles", "Popup,DailyPuzzlePopup", "1" },
                 new[] { "daliyclear", "10", "Daily Habit", "Clear 10 daily puzzles", "Popup,DailyPuzzlePopup", "3" },
                 new[] { "fivestar", null, "Five Stars", "Rate the game", null, "1" },
                 new[] { "purchase", "hint", "Hint Shopper", "Buy hints", null, "1" },
@@ -117,14 +117,20 @@ public static class MakeData
     static Package Make(string name, string display, string desc, string condition, string target, bool rotate, bool daily, params int[][] batches)
     {
         File.WriteAllText("Assets/Data/text/" + name + "_package.txt", "[]");
+        Level[] levels = new Level[0];
         foreach (int[] b in batches)
         {
             for (int made = 0; made < b[0]; made++)
             {
                 generator.GeneratorLevel(name, 1, b[1], b[2], b[3], b[4], b[5], b[6], b[7], 999, false, rotate, b[8] > 0, b[8], false, null);
+                levels = JsonReader.Deserialize<Level[]>(JsonFileSystem.Read(name + "_package"));
+                if (!FitsTheTray(levels[levels.Length - 1], rotate))
+                {
+                    generator.Delete(name, levels.Length - 1);
+                    made--;
+                }
             }
         }
-        Level[] levels = JsonReader.Deserialize<Level[]>(JsonFileSystem.Read(name + "_package"));
         for (int i = 0; i < levels.Length; i++)
         {
             levels[i].num = i;
@@ -136,6 +142,32 @@ public static class MakeData
             unLockTarget = target, isRotateMode = rotate, isDaily = daily, levels = levels,
         };
     }
+
+    // Every piece of a level must find a place in the tray: the game's PuzzleCtrl lays the level out as PlayScene does.
+    static bool FitsTheTray(Level level, bool rotate)
+    {
+        if (tray == null)
+        {
+            Program.BuildSettings();
+            tray = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<PuzzleCtrl>("PuzzleCtrl"));
+        }
+        // PlaySceneHandler.InitMapInfo's board.
+        BlockCoordinate.coordinate.sizeX = 1.78f;
+        BlockCoordinate.coordinate.sizeY = 1.78f * 0.866f;
+        BlockCoordinate.coordinate.width = level.width;
+        BlockCoordinate.coordinate.height = level.height;
+        tray.LoadLevel(level, false, false, rotate);
+        // A piece laid in the tray stands at z -2 there; one with no place left keeps its board spot at z -3.
+        bool fits = true;
+        for (int i = 0; i < level.level.Length; i++)
+        {
+            fits &= UnityEngine.Mathf.Abs(tray.transform.Find("boxInitRoot" + i).localPosition.z + 2f) < 0.01f;
+        }
+        UnityEngine.Engine.Step();
+        return fits;
+    }
+
+    static PuzzleCtrl tray;
 
     static Quest[] Quests(params string[][] rows)
     {

@@ -27,6 +27,21 @@ public static class Program
     /// <summary>Loads the first scene (or the one named, as pressing Play in the editor does) and runs its first frame.</summary>
     public static void Start(string scene)
     {
+        BuildSettings();
+        if (scene == "EmptyScene" || Engine.SceneContents.ContainsKey(scene))
+        {
+            Application.LoadLevel(scene);
+        }
+        else
+        {
+            // A game scene (e.g. EditScene, holding EditSceneHandler) opened and played: the framework enters it.
+            Scene.ChangeTo(scene);
+        }
+        Engine.Step();
+    }
+
+    public static void BuildSettings()
+    {
         #region Build settings
         // What the engine scenes hold, as the build settings and scene files would.
         Engine.SceneContents["Loading"] = new[] { "LoadingHandler" };
@@ -53,17 +68,6 @@ public static class Program
         // The theme popup's three buttons, each named after its theme (OnClickThemes takes the button's name).
         Engine.ArrayContents["ThemePopupHandler.themes"] = new[] { "classic:BaseTheme", "easter:EasterTheme", "christmas:XmasTheme" };
         #endregion
-
-        if (scene == "EmptyScene" || Engine.SceneContents.ContainsKey(scene))
-        {
-            Application.LoadLevel(scene);
-        }
-        else
-        {
-            // A game scene (e.g. EditScene, holding EditSceneHandler) opened and played: the framework enters it.
-            Scene.ChangeTo(scene);
-        }
-        Engine.Step();
     }
 
     /// <summary>Runs one typed command; false for quit.</summary>
