@@ -276,6 +276,14 @@ public static class Program
                 .SelectMany(b => b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 .Where(m => m.Name.StartsWith("OnClick") || m.Name.StartsWith("HandleOnClick") || m.Name == "OnEscape")
                 .Select(m => m.Name).Distinct()));
+            // The buttons, badges and locks that the root's script shows (its GameObject fields that are active).
+            string[] shown = root.GetComponents<MonoBehaviour>().SelectMany(b => b.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                .Where(f => f.FieldType == typeof(GameObject) && f.GetValue(b) is GameObject go && go != null && go.activeInHierarchy && go.transform.parent == root.transform)
+                .Select(f => f.Name)).ToArray();
+            if (shown.Length > 0)
+            {
+                Console.WriteLine("  shows: " + string.Join(", ", shown));
+            }
             foreach (Transform t in root.GetComponentsInChildren<Transform>())
             {
                 string what = Describe(t.gameObject);
