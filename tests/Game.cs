@@ -25,6 +25,21 @@ public static class Game
         // So is the overlay queue's: an overlay open when the last game ended held back every later one.
         OverlayQue.isOpenedOverlay = false;
         OverlayQue.ResetOverlays();
+        // And the main-thread queue's: the last game's pending sync answers would go on in this one.
+        ((Queue<Action>)typeof(MainThreadKeeper).GetField("__actionQueue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        // A new game is a new process: the last game's scripts no longer listen to static events (Wallet, ControlCenter...).
+        foreach (Type type in typeof(Director).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+        {
+            foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral)
+                {
+                    f.SetValue(null, null);
+                }
+            }
+        }
+        // A run that fails fails again: the same random numbers each game.
+        UnityEngine.Random.InitState(1);
         if (!restart)
         {
             Folder = Path.Combine(Path.GetTempPath(), "bhp-tests", Guid.NewGuid().ToString("N"));

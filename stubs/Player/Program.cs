@@ -274,7 +274,7 @@ public static class Program
         {
             Console.WriteLine("[" + root.name + "] " + string.Join(", ", root.GetComponents<MonoBehaviour>()
                 .SelectMany(b => b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Where(m => m.Name.StartsWith("OnClick") || m.Name.StartsWith("HandleOnClick") || m.Name == "OnEscape")
+                .Where(m => m.Name.StartsWith("OnClick") || m.Name.StartsWith("HandleOnClick") || m.Name.StartsWith("OnClose") || m.Name.StartsWith("Goto") || m.Name == "OnEscape")
                 .Select(m => m.Name).Distinct()));
             // The buttons, badges and locks that the root's script shows (its GameObject fields that are active).
             string[] shown = root.GetComponents<MonoBehaviour>().SelectMany(b => b.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)

@@ -114,9 +114,13 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject o in objects.Where(o => (object)o.transform.parent == null).ToArray())
+            // What scripts make while they are destroyed (a singleton's Instance asked for in OnDisable) goes too.
+            for (int pass = 0; pass < 3 && objects.Count > 0; pass++)
             {
-                DestroyNow(o);
+                foreach (GameObject o in objects.Where(o => (object)o.transform.parent == null).ToArray())
+                {
+                    DestroyNow(o);
+                }
             }
             objects.Clear();
             behaviours.Clear();
