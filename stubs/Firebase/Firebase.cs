@@ -131,8 +131,6 @@ namespace Firebase.Auth
     {
         public static FirebaseAuth DefaultInstance { get; } = new FirebaseAuth();
 
-        public FirebaseUser CurrentUser { get; private set; }
-
         // The same Facebook token always gives the same user id.
         public FirebaseTask<FirebaseUser> SignInWithCredentialAsync(Credential credential)
         {
@@ -143,7 +141,7 @@ namespace Firebase.Auth
                     throw new ArgumentException("The credential holds no access token.");
                 }
                 byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(credential.token));
-                return CurrentUser = new FirebaseUser(Convert.ToHexString(hash).Substring(0, 28));
+                return new FirebaseUser(Convert.ToHexString(hash).Substring(0, 28));
             });
         }
     }

@@ -54,9 +54,7 @@ namespace GooglePlayGames.BasicApi.Multiplayer
         void OnRoomSetupProgress(float percent);
         void OnRoomConnected(bool success);
         void OnLeftRoom();
-        void OnParticipantLeft(Participant participant);
         void OnPeersConnected(string[] participantIds);
-        void OnPeersDisconnected(string[] participantIds);
         void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data);
     }
 

@@ -18,7 +18,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         // Half the view height in world units: the screen is 12.8 units wide.
         public float orthographicSize { get; set; } = 1280f / 720f * 6.4f;
         public float nearClipPlane { get; set; } = 0.3f;

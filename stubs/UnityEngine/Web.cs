@@ -13,11 +13,8 @@ namespace UnityEngine
     {
         public WWW(string url)
         {
-            this.url = url;
         }
 
-        public string url { get; }
-        public bool isDone => true;
         public string error => "Cannot resolve destination host";
         public string text => string.Empty;
 

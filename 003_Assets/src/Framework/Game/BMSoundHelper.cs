@@ -14,9 +14,6 @@ public static class BMSoundHelper
     /// <summary>The music playing now, or null.</summary>
     public static string CurrentBGM { get; private set; }
 
-    /// <summary>The last sound effect played.</summary>
-    public static string LastSFX { get; private set; }
-
     public static bool EnableBGM
     {
         get { return PlayerPrefs.GetInt(BGM_KEY, 1) == 1; }
@@ -40,8 +37,6 @@ public static class BMSoundHelper
 
     public static void Play(string name, bool loop = false, float volume = 1f)
     {
-        if (EnableSFX)
-            LastSFX = name;
     }
 
     public static void PlayBGM(string name)

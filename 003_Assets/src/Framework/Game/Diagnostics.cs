@@ -32,15 +32,12 @@ namespace PriveLio.Diagnostics
     }
 
     /// <summary>
-    /// The last place the game passed through, for the crash and error reports.
+    /// Marks the places the game passes through, for crash reports: none are sent here.
     /// </summary>
     public static class ActionRecorder
     {
-        public static string EntryPoint { get; private set; }
-
         public static void SetEntryPoint(string entryPoint)
         {
-            EntryPoint = entryPoint;
         }
     }
 }

@@ -97,12 +97,9 @@ namespace PriveLio
 
         #endregion
 
-        /// <summary>Where the player last left the app to (store, mail, login...), to come back to.</summary>
-        public static string RecoverPoint { get; private set; }
-
+        /// <summary>Where the player leaves the app to (store, mail, login...): nothing comes back here.</summary>
         public static void SetRecoverPoint(string point)
         {
-            RecoverPoint = point;
         }
 
         /// <summary>Calls back when there is a callback; an exception in it is logged, not passed on.</summary>
@@ -132,8 +129,8 @@ namespace PriveLio
 
         public static bool IsEnableCheat { get; set; }
 
-        /// <summary>The stage last started (analytics).</summary>
-        public static string LastStageName { get; set; }
+        /// <summary>The stage last started (analytics): the game never sets it.</summary>
+        public static string LastStageName { get; }
 
         public static DateTime InstallTime
         {

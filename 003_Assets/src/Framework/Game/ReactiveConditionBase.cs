@@ -12,16 +12,11 @@ public abstract class ReactiveConditionBase
         public float unityEngineTime;
     }
 
-    protected GameObject observer;
-    protected Action action;
-
     protected bool __isExecutable;
     protected bool __isEndable;
 
     protected ReactiveConditionBase(GameObject observer, Action action)
     {
-        this.observer = observer;
-        this.action = action;
     }
 
     public abstract void Start(ReactiveConditionParameter parameter);

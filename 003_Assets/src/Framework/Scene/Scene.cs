@@ -282,7 +282,6 @@ public static class Scene
     /// <summary>The back key sends OnEscape to the top popup, or else to the current scene.</summary>
     public static bool EnableAndroidEscapeEvent
     {
-        get { return escapeEnabled; }
         set
         {
             escapeEnabled = value;
