@@ -15,15 +15,10 @@ public class MultiTests
 {
     public MultiTests()
     {
-        // The match state and its listeners are statics of the game's: each test starts, as the app does, without them
-        // (a scene of the last test, destroyed by the engine's reset without leaving, would still listen).
+        // The match state is a static of the game's: each test starts, as the app does, without it (its listeners
+        // are dropped by Game.Start with every other static event).
         typeof(MyMatchImplBase).GetField("state", BindingFlags.Static | BindingFlags.NonPublic)
             .SetValue(null, MyMatchImplBase.STATE.NONE);
-        foreach (FieldInfo f in typeof(MyMatch).GetFields(BindingFlags.Static | BindingFlags.NonPublic)
-            .Where(f => typeof(System.Delegate).IsAssignableFrom(f.FieldType)))
-        {
-            f.SetValue(null, null);
-        }
     }
 
     #region Helpers

@@ -8,8 +8,7 @@ public class QuestTests
 {
     public QuestTests()
     {
-        // What outlives Engine.Reset: the quest icon's listener, the alarm.
-        QuestReporter.onChangeQuest = null;
+        // What outlives Engine.Reset: the alarm.
         BlockAlarm.AllUnRegister();
     }
 

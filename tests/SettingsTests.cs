@@ -32,7 +32,6 @@ public class SettingsTests
     /// <summary>The title with the push messages of earlier games in this process forgotten (a new process has none).</summary>
     static void ToTitleWithoutOldPushes()
     {
-        typeof(ControlCenter).GetField("OnMessageArrived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         Director.pushMessages.Clear();
         Game.ToTitle();
     }

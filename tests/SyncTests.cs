@@ -16,8 +16,6 @@ public class SyncTests : IDisposable
     {
         Environment.SetEnvironmentVariable("BHP_FIREBASE_DIR", store);
         Environment.SetEnvironmentVariable("BHP_USER", "Sync Tester");
-        OverlayQue.ResetOverlays();
-        OverlayQue.isOpenedOverlay = false;
     }
 
     public void Dispose()
