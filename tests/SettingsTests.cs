@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using PriveLio;
@@ -88,6 +89,53 @@ public class SettingsTests
         Game.Wait(3);
         Assert.Null(Game.CurrentScene);
         Assert.False(Platform.IsTOSAgreed);
+    }
+
+    /// <summary>A first start on a phone set to culture (this thread's, as LANG sets the Player's): the consent screen
+    /// shown, then the taps given, then the title.</summary>
+    static void FirstStartOnAPhoneIn(string culture, string screen, params string[] taps)
+    {
+        CultureInfo machine = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(culture);
+        try
+        {
+            Game.Start(agreed: false);
+            Game.Wait(1);
+            Assert.NotNull(GameObject.Find(screen + "(Clone)"));
+            Assert.Null(GameObject.Find("ConsentWorld(Clone)"));
+            Game.Do(taps);
+            Game.Wait(4);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = machine;
+        }
+    }
+
+    [Fact]
+    public void AKoreanPhoneGetsTheKoreanConsentWhichNeedsBothToggles()
+    {
+        FirstStartOnAPhoneIn("ko-KR", "ConsentKR_Portrait", "tap termsOfServiceToggle OnPointerClick",
+            "tap ConsentKR_Portrait OnClickStartPlayingButton");
+        Assert.Null(Game.CurrentScene);
+        Assert.False(Platform.IsTOSAgreed);
+
+        Game.Do("tap protectionPolicyToggle OnPointerClick", "tap ConsentKR_Portrait OnClickStartPlayingButton");
+        Game.Wait(4);
+        Assert.Equal("IntroScene", Game.CurrentScene);
+        Assert.True(Platform.IsTOSAgreed);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AGermanPhoneGetsTheEUConsentWithTheTargetedAdsToggle()
+    {
+        FirstStartOnAPhoneIn("de-DE", "ConsentEU_Portrait", "tap termsOfServiceToggle OnPointerClick",
+            "tap targetingAdsToggle OnPointerClick", "tap ConsentEU_Portrait OnClickStartPlayingButton");
+        Assert.Equal("IntroScene", Game.CurrentScene);
+        Assert.True(Platform.IsTOSAgreed);
+        Assert.True(Platform.IsTargetingAdsAgreed);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

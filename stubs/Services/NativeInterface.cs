@@ -1,5 +1,6 @@
 // Stand-in for PriveLio's NativeInterface (the Android side of the app): the bundle version is the app's
-// version, the phone is set to US English, and quitting quits the app.
+// version, the phone's locale is this machine's (.NET's current culture, from LANG), and quitting quits the app.
+using System.Globalization;
 using UnityEngine;
 
 namespace PriveLio
@@ -13,7 +14,7 @@ namespace PriveLio
 
         public static string GetCurrentLocaleID()
         {
-            return "en-US";
+            return CultureInfo.CurrentCulture.Name;
         }
 
         public static void ApplicationQuit()
