@@ -20,7 +20,6 @@ public class EditorTests : IDisposable
 
     public EditorTests()
     {
-        Directory.CreateDirectory(Path.Combine(work, "Assets/Data/text"));
         Directory.SetCurrentDirectory(work);
         Game.Start("EditScene");
         UnityEngine.Random.InitState(7);

@@ -35,6 +35,8 @@ public static class Program
         else
         {
             // A game scene (e.g. EditScene, holding EditSceneHandler) opened and played: the framework enters it.
+            // The working folder stands for the editor's project folder, where the editor's package files are.
+            System.IO.Directory.CreateDirectory("Assets/Data/text");
             Scene.ChangeTo(scene);
         }
         Engine.Step();
