@@ -145,26 +145,27 @@ public class PlayTests
         Game.ToTitle();
         Cleared(Novice, 19);
         Cleared(Data.packages[1], 100);
-        Cleared(Data.packages.First(p => p.name == "Daily1"), 30);
-        Data.Package normal = Data.packages.First(p => p.name == "Normal");
-        Assert.True(normal.record.isLocked);
+        Cleared(Data.packages[2], 100);
+        Cleared(Data.packages.First(p => p.name == "Daily1"), 80);
+        Data.Package premium = Data.packages.First(p => p.name == "Premium");
+        Assert.True(premium.record.isLocked);
         Open(0, 19);
 
         Game.Solve();
         Game.Wait(2);
 
-        Assert.Equal(150, Data.StarCount());
+        Assert.Equal(300, Data.StarCount());
         Assert.True(Novice.record.isClear);
-        Assert.False(normal.record.isLocked);
-        Assert.True(normal.record.isNewUnlock);
+        Assert.False(premium.record.isLocked);
+        Assert.True(premium.record.isNewUnlock);
         Assert.Equal("PackageClearPopup", Game.CurrentPopup);
-        Assert.Equal("Normal", Game.Find<PackageClearPopupHandler>("PackageClearPopup").unlockMessage.text);
-        Assert.Equal("Normal", Game.Find<QuestNoticeOverlayHandler>("QuestNoticeOverlay").unLockTitle.text);
+        Assert.Equal("Premium", Game.Find<PackageClearPopupHandler>("PackageClearPopup").unlockMessage.text);
+        Assert.Equal("Premium", Game.Find<QuestNoticeOverlayHandler>("QuestNoticeOverlay").unLockTitle.text);
 
         Game.Do("tap PackageClearPopup OnClick_ok");
         Game.Wait(2);
         Assert.Equal("PackageScene", Game.CurrentScene);
-        Assert.Equal("btn_package_basic", Game.Find<PackageWidgetHandler>("003.PackageWidget").sprite.spriteName);
+        Assert.Equal("btn_package_premium", Game.Find<PackageWidgetHandler>("006.PackageWidget").sprite.spriteName);
         Assert.Equal("btn_quest_completed", Game.Find<PackageWidgetHandler>("000.PackageWidget").sprite.spriteName);
         Assert.Empty(Engine.Errors);
     }

@@ -147,6 +147,11 @@ public class StoreTests
         Assert.Null(Game.CurrentPopup);
         Assert.Equal("PackageScene", Game.CurrentScene);
         Assert.True(Package("Easy").record.isLocked);
+
+        // Normal waits on Easy (as Hard on Normal, Expert on Hard).
+        Game.Do("tap 003.PackageWidget OnClick_Self", "wait 1");
+        Assert.Equal("UnLockPackagePopup", Game.CurrentPopup);
+        Assert.Contains("desc text \"Complete the Easy package to play this package!\"", Game.Show());
         Assert.Empty(Engine.Errors);
     }
 

@@ -50,7 +50,7 @@ public static class MakeData
         Package daily3 = Make("Daily3", "Daily Rotate", "A rotate puzzle a day", null, null, true, true,
             new[] { 366, 5, 5, 5, 5, 4, 6, 5, 0 });
 
-        return new Data.Root
+        Data.Root root = new Data.Root
         {
             options = new Options { key = "options" },
             tutorialdata = new TutorialData { key = "tutorialdata" },
@@ -63,11 +63,11 @@ public static class MakeData
                     new[] { 50, 4, 4, 4, 4, 4, 6, 3, 0 }, new[] { 50, 4, 4, 5, 5, 4, 6, 4, 0 }),
                 Make("Easy", "Easy", "A little more to fit", "packageClear", "Beginner", false, false,
                     new[] { 50, 4, 4, 5, 5, 4, 6, 4, 0 }, new[] { 50, 5, 5, 5, 5, 4, 6, 5, 0 }),
-                Make("Normal", "Normal", "Five and six blocks", "star", "150", false, false,
+                Make("Normal", "Normal", "Five and six blocks", "packageClear", "Easy", false, false,
                     new[] { 60, 5, 5, 5, 5, 4, 6, 5, 0 }, new[] { 60, 5, 5, 6, 6, 4, 6, 6, 0 }),
-                Make("Hard", "Hard", "Big boards", "star", "300", false, false,
+                Make("Hard", "Hard", "Big boards", "packageClear", "Normal", false, false,
                     new[] { 60, 5, 5, 6, 6, 4, 6, 6, 0 }, new[] { 60, 6, 6, 6, 6, 4, 6, 7, 0 }),
-                Make("Expert", "Expert", "Beware of the fake block", "star", "400", false, false,
+                Make("Expert", "Expert", "Beware of the fake block", "packageClear", "Hard", false, false,
                     new[] { 60, 6, 6, 6, 6, 4, 6, 7, 1 }, new[] { 60, 6, 6, 6, 6, 3, 6, 8, 1 }),
                 premium,
                 Make("Rotate1", "Rotate", "Turn the blocks to fit", null, null, true, false,
@@ -111,6 +111,12 @@ public static class MakeData
                 new[] { "leaderboardorachievement", null, "Ranker", "Visit the leaderboard or achievements", "GooglePlay", "1" },
                 new[] { "quest", "10", "Quest Master", "Clear 10 quests", null, "3" }),
         };
+        // Each regular package's achievement, in the game's own form (as AchievementReporter's hint achievements).
+        foreach (Package p in root.packages)
+        {
+            p.achieveKey = p.isDaily ? null : "com.privelio.ap.blockhexapuzzle.achievement." + p.name.ToLowerInvariant();
+        }
+        return root;
     }
 
     // The package's levels, made one by one into <name>_package.txt and read back as the editor does.
