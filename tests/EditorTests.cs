@@ -324,18 +324,7 @@ public class EditorTests : IDisposable
 
     static string Output(params string[] lines)
     {
-        TextWriter console = Console.Out;
-        StringWriter text = new StringWriter();
-        Console.SetOut(text);
-        try
-        {
-            Game.Do(lines);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return text.ToString();
+        return Game.Log(() => Game.Do(lines));
     }
 
     static T Field<T>(object target, string name)

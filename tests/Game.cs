@@ -83,12 +83,18 @@ public static class Game
     /// <summary>What the Player's show prints.</summary>
     public static string Show()
     {
+        return Log(() => Program.Execute("show"));
+    }
+
+    /// <summary>What is written to the log (standard output) while run runs.</summary>
+    public static string Log(Action run)
+    {
         TextWriter console = Console.Out;
         StringWriter text = new StringWriter();
         Console.SetOut(text);
         try
         {
-            Program.Execute("show");
+            run();
         }
         finally
         {

@@ -93,15 +93,19 @@ public class MultiTests
 
         var levels = Get<Data.Level[]>(Handler, "levelDatas");
         var puzzle = Get<PuzzleCtrl>(Handler, "puzzleCtrl");
-        for (int round = 0; round < 3; round++)
+        string log = Game.Log(() =>
         {
-            Assert.Contains(levels[round], DataContainer<Data.Root>.Data.multipackages[round].levels);
-            Assert.Same(levels[round], Get<Data.Level>(puzzle, "currentlevel"));
-            Game.Solve();
-        }
+            for (int round = 0; round < 3; round++)
+            {
+                Assert.Contains(levels[round], DataContainer<Data.Root>.Data.multipackages[round].levels);
+                Assert.Same(levels[round], Get<Data.Level>(puzzle, "currentlevel"));
+                Game.Solve();
+            }
 
-        // The opponent finishes each round with you: a draw, which the one who finishes counts as a win.
-        Game.Wait(1);
+            // The opponent finishes each round with you: a draw, which the one who finishes counts as a win.
+            Game.Wait(1);
+        });
+        Assert.DoesNotContain("Assertion failed", log);
         Assert.Equal("MultiPlayResultPopup", Game.CurrentPopup);
         var result = Game.Find<MultiPlayResultPopupHandler>("MultiPlayResultPopup");
         Assert.True(Get<GameObject>(result, "win").activeSelf);

@@ -370,6 +370,29 @@ public class QuestTests
         }
     }
 
+    [Fact]
+    public void TheGameCenterReportsTheHintAndClearedPackageAchievements()
+    {
+        Game.ToTitle();
+        // A player who gained 12 hints and cleared Novice earlier.
+        PriveLio.Wallet.Gain("hint", 12, "gift");
+        Data.Package novice = Root.Data.packages[0];
+        novice.record.isClear = true;
+        novice.SaveContext();
+
+        string log = Game.Log(() => Game.Do("tap IntroScene OnClickGameCenter", "wait 1", "tap IntroScene OnClickGooglePlay", "wait 1",
+            "tap GooglePlayPopup OnClick_Form_btn_Achievement", "wait 1"));
+        Assert.Contains("Achievements unlocked: ", log);
+        Assert.Contains("achievement.hintgrabber", log);
+        Assert.Contains("achievement.novice", log);
+        Assert.DoesNotContain("Assertion failed", log);
+        Assert.False(Scene.IsLocked);
+        Assert.Empty(Engine.Errors);
+
+        Restart();
+        Assert.True(Root.Data.packages[0].record.isAchieveRegist);
+    }
+
     #endregion
 
     #region Attendance

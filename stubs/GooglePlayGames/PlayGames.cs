@@ -1,7 +1,7 @@
 // Stand-in for Google Play Games for Unity (GooglePlayGames): the local user (LocalAccount) is signed in.
 // A quick game's real-time room connects you with one loopback peer, "Opponent", who sends back to you
-// each message you send to all. Room events and messages reach the listener on a later engine frame,
-// through a hidden object that outlives scene loads.
+// each message you send to all but the finish (PACKET.FIN). Room events and messages reach the listener on a
+// later engine frame, through a hidden object that outlives scene loads.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi.Multiplayer;
@@ -134,7 +134,8 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
         public void SendMessageToAll(bool reliable, byte[] data)
         {
-            if (!Connected)
+            // A real opponent never sends the master's finish (PACKET.FIN) back.
+            if (!Connected || data[0] == (byte)PriveLio.MultiPlayer.PACKET.FIN)
             {
                 return;
             }
