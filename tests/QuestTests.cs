@@ -213,6 +213,12 @@ public class QuestTests
         popup = Game.Find<QuestNonCompletePopupHandler>("QuestNonCompletePopup");
         Assert.True(popup.btnOk.activeSelf);
         Assert.False(popup.btnGoNow.activeSelf || popup.btnDisableGoNow.activeSelf);
+
+        // An action whose package name has spaces around it still finds the package, as the quest board does.
+        Quest("packageclear").action = "Scene,LevelScene, Novice ";
+        Game.Do("tap QuestNonCompletePopup OnClickClose", "wait 1", "tap " + Listed("packageclear", "NonComplete") + " OnClick_Self", "wait 1");
+        popup = Game.Find<QuestNonCompletePopupHandler>("QuestNonCompletePopup");
+        Assert.True(popup.btnGoNow.activeSelf);
         Assert.Empty(Engine.Errors);
     }
 
@@ -331,6 +337,25 @@ public class QuestTests
         Quest("move").SaveContext();
         Restart();
         Assert.False(Quest("move").record.isClear);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void DirectorsMigrationKeepsTheQuestsItUnmarks()
+    {
+        Game.ToTitle();
+        string[] methods = { "clear", "packageclear", "fivestar", "move" };
+        foreach (string method in methods)
+        {
+            Quest(method).record.isClear = true;
+            Quest(method).SaveContext();
+        }
+        PlayerPrefs.DeleteKey("QuestMigration1.0.5");
+        PlayerPrefs.Save();
+
+        Restart();
+        Restart();
+        Assert.All(methods, method => Assert.False(Quest(method).record.isClear));
         Assert.Empty(Engine.Errors);
     }
 

@@ -61,6 +61,7 @@ public static class DataMigration
 					DataContainer<Data.Root>.Data.quests[i].record.isClear = false;
 					DataContainer<Data.Root>.Data.quests[i].record.isRecive = false;
 					DataContainer<Data.Root>.Data.quests[i].record.isClearAnimation = false;
+					DataContainer<Data.Root>.Data.quests[i].SaveContext();
 				}
 			}
 		}
@@ -98,6 +99,7 @@ public static class DataMigration
 					DataContainer<Data.Root>.Data.quests[i].record.isClear = false;
 					DataContainer<Data.Root>.Data.quests[i].record.isRecive = false;
 					DataContainer<Data.Root>.Data.quests[i].record.isClearAnimation = false;
+					DataContainer<Data.Root>.Data.quests[i].SaveContext();
 				}
 			}
 		}
@@ -128,6 +130,7 @@ public static class DataMigration
 					DataContainer<Data.Root>.Data.quests[i].record.isClear = false;
 					DataContainer<Data.Root>.Data.quests[i].record.isRecive = false;
 					DataContainer<Data.Root>.Data.quests[i].record.isClearAnimation = false;
+					DataContainer<Data.Root>.Data.quests[i].SaveContext();
 				}
 				
 				break;
@@ -164,6 +167,7 @@ public static class DataMigration
 					DataContainer<Data.Root>.Data.quests[i].record.isClear = false;
 					DataContainer<Data.Root>.Data.quests[i].record.isRecive = false;
 					DataContainer<Data.Root>.Data.quests[i].record.isClearAnimation = false;
+					DataContainer<Data.Root>.Data.quests[i].SaveContext();
 				}
 			}
 		}

@@ -44,8 +44,10 @@ public class QuestNonCompletePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBa
 			{
 				int index = System.Array.FindIndex(Root.Data.packages, (package) =>
 				{
-					return package.name.Equals(splitAction[2]);
+					return package.name.Equals(splitAction[2].Trim());
 				});
+				PriveLio.Diagnostics.Debugger.Assert(index >= 0, "QuestNonCompletePopupHandler action is invalid : " + quest.action);
+				index = index >= 0 ? index : 0;
 
 				if (Root.Data.packages[index].isRotateMode)
 				{
