@@ -88,8 +88,11 @@ public class PlayTests
     {
         Game.ToTitle();
         Open(0, 0);
+        // A press on the piece while it flies back takes nothing, and a later press beside every piece takes nothing either.
         Game.Do(Off(1));
+        Game.Do(Press(1));
         Game.Wait(1);
+        Game.Do("drag 40 1240 360 640");
         Assert.True(InTray(1));
         Assert.Equal(0, FilledCells);
 
@@ -112,6 +115,13 @@ public class PlayTests
     {
         Vector3 at = Ctrl.viewCamera.WorldToScreenPoint(Pieces()[piece].boxWidgets[0].transform.position);
         return string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} 40 1240", at.x, at.y);
+    }
+
+    // A press and release on the piece where it stands.
+    static string Press(int piece)
+    {
+        Vector3 at = Ctrl.viewCamera.WorldToScreenPoint(Pieces()[piece].boxWidgets[0].transform.position);
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {0} {1}", at.x, at.y);
     }
 
     [Fact]
@@ -411,6 +421,9 @@ public class PlayTests
         Game.Solve();
         Game.Wait(2);
         Assert.Equal(3, Pieces().Count);
+        // The second level's board is laid out on its own 3x3 grid: its cell (2, 2) stands where a 3x3 board has it.
+        List<BoardWidgetHandler> board = (List<BoardWidgetHandler>)typeof(PuzzleCtrl).GetField("boardWidgets", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ctrl);
+        Assert.Contains(board, cell => (cell.transform.localPosition - BlockCoordinate.coordinate.PuzzleToWorld(2, 2, 3, 3)).magnitude < 0.001f);
         Game.Solve();
         Assert.False(Pieces()[2].isSet);
         Game.Wait(2);

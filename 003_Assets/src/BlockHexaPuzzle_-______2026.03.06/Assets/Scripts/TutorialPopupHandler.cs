@@ -79,14 +79,14 @@ public class TutorialPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
         level2.index = new byte[]{2, 1, 0};
     }
 
-    void InitMapInfo() {
+    void InitMapInfo(Data.Level level) {
         float cellSize = 1.78f;
 
         BlockCoordinate.coordinate.sizeX = cellSize;
         BlockCoordinate.coordinate.sizeY = cellSize * 0.866f;
 
-        BlockCoordinate.coordinate.width = level1.width;
-        BlockCoordinate.coordinate.height = level1.height;
+        BlockCoordinate.coordinate.width = level.width;
+        BlockCoordinate.coordinate.height = level.height;
 
         float y = BlockBannerAnchor.GetBannerPositionY();
         bottom.transform.localPosition = new Vector3(bottom.transform.localPosition.x, y, bottom.transform.localPosition.z);
@@ -126,7 +126,7 @@ public class TutorialPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
 
             
 
-            InitMapInfo();
+            InitMapInfo(level1);
             puzzleCtrl.LoadLevel(level1, true, false,false,false);
         } else if (page == 2) {
             page1.SetActive(true);
@@ -134,7 +134,7 @@ public class TutorialPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
             desc.text = "This is Fake level.\nBeware of the tricks of the\nextra blocks!";
             desc.Commit();
 
-            InitMapInfo();
+            InitMapInfo(level2);
             puzzleCtrl.LoadLevel(level2, true, false,false, false);
 
         } else if (page == 3) {

@@ -776,6 +776,7 @@ public class PuzzleCtrl : MonoBehaviour
 
         // 마우스다운할때 초기화한다.
         this.lastFixedShadowPoint = null;
+        this.currentBox = null;
 
         Ray         ray = viewCamera.ScreenPointToRay(Input.mousePosition);
         var hits = Physics.RaycastAll( ray, 100.0f );
