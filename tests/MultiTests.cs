@@ -127,6 +127,18 @@ public class MultiTests
     }
 
     [Fact]
+    public void ARoomThatReportsItsSetupProgressTwiceStillConnects()
+    {
+        Game.ToTitle();
+        Game.Do("tap IntroScene OnClickMultiPlay");
+        Match.OnRoomSetupProgress(50f);
+        Game.Wait(4);
+        Assert.Equal("MultiPlayScene", Game.CurrentScene);
+        Assert.Equal(MyMatchImplBase.STATE.PLAY, MyMatchImplBase.State);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void APieceDroppedOnTheBoardIsSentAndDrawnOnTheOpponentsMiniMap()
     {
         StartMatch();

@@ -23,6 +23,7 @@ using System;
 				GooglePlayGames.PlayGamesPlatform.Instance.RealTime.LeaveRoom();
 			}
 
+			showingWaitingRoom = false;
 			GooglePlayGames.PlayGamesPlatform.Instance.RealTime.CreateQuickGame(1, 1, (uint)_gameVariant, this);
 		}
 
@@ -59,9 +60,6 @@ using System;
 			if(showingWaitingRoom == false) {
 				showingWaitingRoom = true;
 				GooglePlayGames.PlayGamesPlatform.Instance.RealTime.ShowWaitingRoomUI();
-			} else {
-				GooglePlayGames.PlayGamesPlatform.Instance.RealTime.LeaveRoom();
-				showingWaitingRoom = false;
 			}
 		}
 
