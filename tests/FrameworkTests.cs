@@ -1,8 +1,9 @@
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The game's framework as the game joins it: scenes, popups, the back key and the wallet.</summary>
+/// <summary>The game's framework as the game joins it: scenes, popups, the back key and the wallet; its utilities.</summary>
 public class FrameworkTests
 {
     [Fact]
@@ -50,5 +51,29 @@ public class FrameworkTests
 
         Game.Start(restart: true);
         Assert.Equal(start + 2, PriveLio.Wallet.GetItemCount("hint"));
+    }
+
+    [Fact]
+    public void ARealtimeTimerDoesNotCountTheTimeItWasPaused()
+    {
+        CBRealtimeTimer timer = CBRealtimeTimer.Create(0.5f);
+        timer.Begin();
+        timer.Pause();
+        Thread.Sleep(700);
+        timer.Resume();
+        timer.Update();
+        Assert.Equal(CBRealtimeTimer.TimerStatus.RUNNING, timer.Status);
+        Assert.True(timer.Progress < 1f);
+    }
+
+    [Fact]
+    public void EveryLineOfALinePainterGetsAShader()
+    {
+        LinePainter painter = new GameObject("lines").AddComponent<LinePainter>();
+        for (int i = 0; i < 4; i++)
+        {
+            painter.DrawHorizontalLine(Vector3.zero, Vector3.one, 0.1f);
+        }
+        Assert.All(painter.GetComponentsInChildren<LineRenderer>(), line => Assert.NotEmpty(line.material.shader.name));
     }
 }
