@@ -39,6 +39,11 @@ public class DataTests
         Data.Quest quest = root.quests[0];
         quest.record.isClear = true;
         quest.SaveContext();
+        Data.Package multi = root.multipackages[1];
+        multi.record.page = 1;
+        multi.SaveContext();
+        multi.levels[2].record.isClear = true;
+        multi.levels[2].SaveContext();
 
         DataContainer<Data.Root>.Reload();
         Data.Root again = DataContainer<Data.Root>.Data;
@@ -47,6 +52,8 @@ public class DataTests
         Assert.True(again.packages[0].levels[3].record.isClear);
         Assert.Equal(12.5f, again.packages[0].levels[3].record.playTime);
         Assert.False(again.packages[0].levels[2].record.isClear);
+        Assert.Equal(1, again.multipackages[1].record.page);
+        Assert.True(again.multipackages[1].levels[2].record.isClear);
         Assert.Equal(1, again.StarCount());
         Assert.Equal(1, again.packages[0].ClearCount());
         Assert.Equal(0, again.packages[0].ClearCount(3));

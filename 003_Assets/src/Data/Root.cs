@@ -42,7 +42,7 @@ namespace Data
             options.LoadContext();
             tutorialdata.LoadContext();
             userdata.LoadContext();
-            foreach (Package package in packages)
+            foreach (Package package in System.Linq.Enumerable.Concat(packages, multipackages))
             {
                 package.LoadContext();
                 foreach (Level level in package.levels)
