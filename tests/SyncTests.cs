@@ -276,5 +276,21 @@ public class SyncTests : IDisposable
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void ASaveTheStoreCannotWriteAnswersFail()
+    {
+        Start();
+        Connect();
+        Game.Do("tap DataSyncSuccessPopup OnClickOK", "wait 2", "tap SettingPopup OnEscape", "wait 1");
+        string saved = File.ReadAllText(StoreFile);
+        Directory.CreateDirectory(StoreFile + ".tmp");
+
+        SYNC_MESSAGE answer = SYNC_MESSAGE.SYNC_MESSAGE_NONE;
+        FacebookSync.RequestMessage(SYNC_KIND.SYNC_SAVE_QUESTALL, result => answer = result);
+        Game.Wait(1);
+        Assert.Equal(saved, File.ReadAllText(StoreFile));
+        Assert.Equal(SYNC_MESSAGE.SYNC_MESSAGE_FAIL, answer);
+    }
+
     #endregion
 }

@@ -65,7 +65,7 @@ public class FirebaseDB
             Debug.Log("jdoe firebasedb save table: " + table + " result: " + task.IsCompleted);
 
             if (callback != null)
-                callback(task.IsCompleted);
+                callback(task.IsCompleted && !task.IsFaulted && !task.IsCanceled);
         });
     }
 
