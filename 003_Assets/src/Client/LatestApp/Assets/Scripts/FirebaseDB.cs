@@ -162,7 +162,7 @@ public class FirebaseDB
         reference.Child("data").Child(SingletonMonoBehaviour<FirebaseSync>.Instance.user.UserId).
             Child("playerid").SetRawJsonValueAsync(playerid).ContinueWith(task =>
             {
-                done++;
+                System.Threading.Interlocked.Increment(ref done);
             });
 
         string playername = JsonWriter.Serialize(PlayerPrefs.GetString("DATASYNC_FB_USERNAME", string.Empty));
@@ -170,7 +170,7 @@ public class FirebaseDB
         reference.Child("data").Child(SingletonMonoBehaviour<FirebaseSync>.Instance.user.UserId).
             Child("playername").SetRawJsonValueAsync(playername).ContinueWith(task =>
             {
-                done++;
+                System.Threading.Interlocked.Increment(ref done);
             });
 
         string fbtoken = JsonWriter.Serialize(PlayerPrefs.GetString("FB_TOKEN", string.Empty));
@@ -178,9 +178,9 @@ public class FirebaseDB
         reference.Child("data").Child(SingletonMonoBehaviour<FirebaseSync>.Instance.user.UserId).
             Child("fbtoken").SetRawJsonValueAsync(fbtoken).ContinueWith(task => 
             {
-                done++;
+                System.Threading.Interlocked.Increment(ref done);
 
-                if(task.IsCompleted)
+                if(task.IsCompleted && !task.IsFaulted && !task.IsCanceled)
                 {
                     isPlayerInfoInit = true;
                 }
