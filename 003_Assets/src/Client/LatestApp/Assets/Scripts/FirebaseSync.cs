@@ -29,7 +29,7 @@ public class FirebaseSync : SingletonMonoBehaviour<FirebaseSync>
 
         var credential = Firebase.Auth.FacebookAuthProvider.GetCredential(accessToken);
         FirebaseAuth.DefaultInstance.SignInWithCredentialAsync(credential).ContinueWith(task => {
-            user = task.IsFaulted ? null : task.Result;
+            user = task.IsFaulted || task.IsCanceled ? null : task.Result;
             isSyncOn = user != null;
             if (isSyncOn)
                 FirebaseDB.reference = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference;
