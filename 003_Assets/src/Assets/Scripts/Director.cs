@@ -633,15 +633,15 @@ public class Director : SingletonMonoBehaviour<Director>
 
     IEnumerator CoLoadData()
     {
-        var purchaseMsg = SYNC_MESSAGE.SYNC_MESSAGE_NONE;
-        var questMsg = SYNC_MESSAGE.SYNC_MESSAGE_NONE;
-        var packageMsg = SYNC_MESSAGE.SYNC_MESSAGE_NONE;
+        SYNC_MESSAGE? purchaseMsg = null;
+        SYNC_MESSAGE? questMsg = null;
+        SYNC_MESSAGE? packageMsg = null;
         FacebookSync.RequestMessage(SYNC_KIND.SYNC_LOAD_PURCHASE, (result) => { purchaseMsg = result; });
         FacebookSync.RequestMessage(SYNC_KIND.SYNC_LOAD_QUESTALL, (result) => { questMsg = result; });
         FacebookSync.RequestMessage(SYNC_KIND.SYNC_LOAD_PACKAGEALL, (result) => { packageMsg = result; });
         FacebookSync.RequestMessage(SYNC_KIND.SYNC_LOAD_HINTCOUNT);
 
-        while (purchaseMsg == SYNC_MESSAGE.SYNC_MESSAGE_NONE || questMsg == SYNC_MESSAGE.SYNC_MESSAGE_NONE || packageMsg == SYNC_MESSAGE.SYNC_MESSAGE_NONE)
+        while (purchaseMsg == null || questMsg == null || packageMsg == null)
         {
             yield return new WaitForEndOfFrame();
         }

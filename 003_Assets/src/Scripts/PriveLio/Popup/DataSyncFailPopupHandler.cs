@@ -92,16 +92,16 @@ public class DataSyncFailPopupHandler : MonoBehaviour, IPopupWnd
 	{
 		Scene.Lock();
 		
-		SYNC_MESSAGE purchaseMsg = SYNC_MESSAGE.SYNC_MESSAGE_NONE;
-		SYNC_MESSAGE questMsg = SYNC_MESSAGE.SYNC_MESSAGE_NONE;
-		SYNC_MESSAGE packageMsg = SYNC_MESSAGE.SYNC_MESSAGE_NONE;
+		SYNC_MESSAGE? purchaseMsg = null;
+		SYNC_MESSAGE? questMsg = null;
+		SYNC_MESSAGE? packageMsg = null;
 		
 		FacebookSync.RequestMessage(SYNC_KIND.SYNC_LOAD_PURCHASE, (SYNC_MESSAGE result) => { purchaseMsg = result; });
 		FacebookSync.RequestMessage(SYNC_KIND.SYNC_LOAD_QUESTALL, (SYNC_MESSAGE result) => { questMsg = result; });
 		FacebookSync.RequestMessage(SYNC_KIND.SYNC_LOAD_PACKAGEALL, (SYNC_MESSAGE result) => { packageMsg = result; });
 		FacebookSync.RequestMessage(SYNC_KIND.SYNC_LOAD_HINTCOUNT);
 		
-		while(purchaseMsg == SYNC_MESSAGE.SYNC_MESSAGE_NONE || questMsg == SYNC_MESSAGE.SYNC_MESSAGE_NONE || packageMsg == SYNC_MESSAGE.SYNC_MESSAGE_NONE)
+		while(purchaseMsg == null || questMsg == null || packageMsg == null)
 		{
 			yield return new WaitForEndOfFrame();
 		}
