@@ -80,6 +80,22 @@ public class SettingsTests
     }
 
     [Fact]
+    public void APhoneHeldLandscapeEitherWayGetsTheLandscapeConsentLayout()
+    {
+        Screen.orientation = ScreenOrientation.LandscapeRight;
+        try
+        {
+            Game.Start(agreed: false);
+            Game.Wait(1);
+            Assert.Equal(new Vector2(1136, 640), BMConsent.Instance.GetComponent<UnityEngine.UI.CanvasScaler>().referenceResolution);
+        }
+        finally
+        {
+            Screen.orientation = ScreenOrientation.Portrait;
+        }
+    }
+
+    [Fact]
     public void TheToggleTurnedOnAndOffAgainStillRefuses()
     {
         Game.Start(agreed: false);

@@ -6,6 +6,7 @@ namespace UnityEngine
     {
         Portrait = 1,
         LandscapeLeft = 3,
+        LandscapeRight = 4,
     }
 
     public static class Screen
