@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -427,7 +428,7 @@ public class QuestTests
     {
         foreach (string key in new[] { "REWARD_START", "REWARD_TIME" })
         {
-            PlayerPrefs.SetString(key, DateTime.Parse(PlayerPrefs.GetString(key)).AddDays(-days).ToString());
+            PlayerPrefs.SetString(key, DateTime.Parse(PlayerPrefs.GetString(key), CultureInfo.InvariantCulture).AddDays(-days).ToString(CultureInfo.InvariantCulture));
         }
         PlayerPrefs.Save();
     }
@@ -471,6 +472,27 @@ public class QuestTests
         Assert.Equal("REWARD", PlayerPrefs.GetString("REWARD_0"));
         Assert.Equal("NONE", PlayerPrefs.GetString("REWARD_1"));
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AttendanceCountsTheDaysRightAfterThePhonesLanguageChanges()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            Game.ToTitle();
+            DaysPass(1);
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Restart();
+            Assert.Equal("AttendPopup", Game.CurrentPopup);
+            Assert.Equal("REWARD", PlayerPrefs.GetString("REWARD_1"));
+            Assert.Empty(Engine.Errors);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using Holoville.HOTween;
 using BMCommon;
@@ -40,7 +41,7 @@ public class AttendPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         if (time.Equals("NONE")) // 첫번째 일때
         {
             DateTime now = DateTime.Now;
-            start = now.ToString();
+            start = now.ToString(CultureInfo.InvariantCulture);
             PlayerPrefs.SetString("REWARD_START", start);  // 시작일
             PlayerPrefs.SetString("REWARD_TIME", start);  // 시작일
             PlayerPrefs.Save();
@@ -53,16 +54,16 @@ public class AttendPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         else
         {
             DateTime current = DateTime.Now;
-            DateTime last = DateTime.Parse(start);
+            DateTime last = DateTime.Parse(start, CultureInfo.InvariantCulture);
             TimeSpan daySpan = current.Date - last.Date;
-            DateTime lastTime = DateTime.Parse(time);
+            DateTime lastTime = DateTime.Parse(time, CultureInfo.InvariantCulture);
             TimeSpan daySpanTime = current.Date - lastTime.Date;
 
             // 비정상 루트
             if (daySpanTime.Days > 1 || PlayerPrefs.GetString("REWARD_6", "NONE").Equals("REWARD"))
             {
                 DateTime now = DateTime.Now;
-                start = now.ToString();
+                start = now.ToString(CultureInfo.InvariantCulture);
                 PlayerPrefs.SetString("REWARD_START", start);  // 시작일
                 PlayerPrefs.SetString("REWARD_TIME", start);  // 지난번 접속일(날짜)
                 PlayerPrefs.Save();
@@ -86,7 +87,7 @@ public class AttendPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                     {
                         if (i == daySpan.Days)                       //오늘
                         {
-                            PlayerPrefs.SetString("REWARD_TIME", DateTime.Now.ToString());  // 지난번 접속일(날짜)
+                            PlayerPrefs.SetString("REWARD_TIME", DateTime.Now.ToString(CultureInfo.InvariantCulture));  // 지난번 접속일(날짜)
 
                             PlayerPrefs.SetString("REWARD_"+ i, "REWARD");  // 오늘 받음
                             PlayerPrefs.Save();

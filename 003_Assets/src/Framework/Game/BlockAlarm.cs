@@ -17,7 +17,7 @@ public static class BlockAlarm
     {
         DateTime last;
         string time = PlayerPrefs.GetString("REWARD_TIME", "NONE");
-        if (time.Equals("NONE") || !DateTime.TryParse(time, out last))
+        if (time.Equals("NONE") || !DateTime.TryParse(time, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out last))
             return true;
 
         return DateTime.Now.Date > last.Date;
