@@ -595,6 +595,7 @@ public static class QuestReporter
 
                     DataContainer<Data.Root>.Data.quests[i].record.isClear = true;
                     DataContainer<Data.Root>.Data.quests[i].SaveContext();
+                    questClearCount = DataContainer<Data.Root>.Data.QuestClearCount();
 
                     PlayerPrefs.DeleteKey("save_assert_key");
                     PlayerPrefs.Save();
@@ -625,6 +626,9 @@ public static class QuestReporter
             int count = 0;
             for (int j = 0; j < package.levels.Length; ++j)
             {
+                if (!package.levels[j].record.isClear)
+                    break;
+
                 if (clearTime >= package.levels[j].record.playTime)
                     ++count;
             }

@@ -30,7 +30,7 @@ public class MiniMapCtrl : MonoBehaviour
         {
             if (i < 0 || i > count-1)
             {
-                PriveLio.Diagnostics.Debugger.Assert(true, "multiplayscene boardinfo != boardwidget. i : " + i + ", widgetCount : " + count);
+                PriveLio.Diagnostics.Debugger.Assert(false, "multiplayscene boardinfo != boardwidget. i : " + i + ", widgetCount : " + count);
                 continue;
             }
 
