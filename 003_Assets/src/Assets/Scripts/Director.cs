@@ -604,6 +604,7 @@ public class Director : SingletonMonoBehaviour<Director>
 
         } while (!global::PriveLio.Platform.FinishedCheckFirebase);
 
+        if (!global::PriveLio.Platform.CheckAndFixedFirebase) yield break;
         if (onDone != null) onDone();
     }
 

@@ -71,7 +71,7 @@ public partial class BoxRootWidgetHandler : MonoBehaviour, IWidget
             
 			boxWidgets[count].name = (isShadow) ? "shadow" : "box";
 
-			boxWidgets[count].name = (isInitBox) ? "initbox" : "box";
+			if (isInitBox) boxWidgets[count].name = "initbox";
 			boxWidgets[count].tag = (isShadow || isInitBox) ? "Untagged" : "_box";
 
 			boxWidgets[count].SetData(colorIndex, isShadow, isInitBox);

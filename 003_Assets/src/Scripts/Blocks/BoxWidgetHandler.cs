@@ -47,7 +47,7 @@ public class BoxWidgetHandler : MonoBehaviour, IWidget
 
 		if (!rotation)
 		{
-			this.gameObject.Rotate((UnityEngine.Random.Range(0, 1) != 0) ? 960f : -960f, 2f);
+			this.gameObject.Rotate((UnityEngine.Random.Range(0, 2) != 0) ? 960f : -960f, 2f);
 			rotation = true;
 		}
 		

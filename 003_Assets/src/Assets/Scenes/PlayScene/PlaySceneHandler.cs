@@ -1800,7 +1800,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
 
     private void RetentionEventToFirebase()
     {
-        DateTime now = DateTime.Now;
+        DateTime now = DateTime.UtcNow;
         TimeSpan ts;
 
         ts = now - Profile.InstallTime.ToUniversalTime();

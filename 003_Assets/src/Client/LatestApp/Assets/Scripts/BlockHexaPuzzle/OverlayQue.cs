@@ -41,6 +41,9 @@ public static class OverlayQue
         overlayInfos.RemoveAt(0);
         isOpenedOverlay = false;
         Scene.CloseOverlay(overlayName);
+
+        if (onOverlayAction != null)
+            onOverlayAction(false, overlayName);
     }
 
     public static void Process()
