@@ -202,7 +202,7 @@ public class Evledex4Unity
     public long getFakeServerTime()
     {
         var start = new System.DateTime(1970, 1, 1);
-        var current = DateTime.Now;
+        var current = DateTime.UtcNow;
         TimeSpan span = current - start;
         //返回时间戳
 
