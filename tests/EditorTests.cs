@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using JsonFx.Json;
 using UnityEngine;
 using Xunit;
@@ -223,6 +224,20 @@ public class EditorTests : IDisposable
         Paint(0, 1, 0);
         Paint(0, 2, 0);
         log += Output("set conditions blockCount 2", "tap conditions GeneratorLevel 1");
+
+        Assert.Equal(2, log.Split("Error: Not Invalide").Length - 1);
+        Assert.False(File.Exists("Assets/Data/text/None_package.txt"));
+    }
+
+    [Fact(Timeout = 60000)]
+    public async Task GeneratorGivesUpWhenNoLevelCanBeMade()
+    {
+        // Four blocks of four tiles fit neither 5 x 3 nor 6 x 3; four single tiles on 2 x 2 always repeat a block.
+        string log = await Task.Run(() => Output("set conditions packageName None", "set conditions blockCount 4",
+            "set conditions widthMin 5", "set conditions widthMax 6", "set conditions heightMin 3", "set conditions heightMax 3",
+            "set conditions minBlockTile 4", "set conditions maxBlockTile 4", "tap conditions GeneratorLevel 1",
+            "set conditions widthMin 2", "set conditions widthMax 2", "set conditions heightMin 2", "set conditions heightMax 2",
+            "set conditions minBlockTile 1", "set conditions maxBlockTile 1", "set conditions overlapBlockCount 0", "tap conditions GeneratorLevel 1"));
 
         Assert.Equal(2, log.Split("Error: Not Invalide").Length - 1);
         Assert.False(File.Exists("Assets/Data/text/None_package.txt"));
