@@ -104,10 +104,12 @@ public class EditorTests : IDisposable
         Assert.Equal(new[] { 0, 1 }, Package("Edit").Select(l => l.num));
 
         Game.Start("EditScene");
-        Game.Do("tap EditScene LoadPackage Edit", "tap conditions LoadLevel 2", "tap conditions LoadLevel 3");
+        Game.Do("tap conditions LoadLevel 1", "tap EditScene LoadPackage Edit", "tap conditions LoadLevel 2", "tap conditions LoadLevel 3");
         Assert.Equal(2, Game.Find<EditLevelConditions>("conditions").levelLength);
         Assert.Equal("Level - 2", Title);
         Assert.Equal(added[2], Shape(Current));
+        Game.Do("set conditions packageName Edit", "tap conditions DeleteLevel 2", "tap conditions DeleteLevel 1");
+        Assert.Empty(Package("Edit"));
         Assert.Empty(Engine.Errors);
     }
 

@@ -211,7 +211,7 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
     void OnClickLoad(int index)
     {
-        if ((index - 1) >= editPackage.levels.Length)
+        if (editPackage == null || (index - 1) >= editPackage.levels.Length)
         {
             return;
         }
@@ -231,6 +231,7 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     {
         generator.Delete(conditions.packageName, index - 1);
         LoadPackage(conditions.packageName);
+        if (editPackage.levels.Length == 0) return;
         if (editPackage.levels.Length - 1 < index - 1)
         {
             level = editPackage.levels[index - 2];
