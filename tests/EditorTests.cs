@@ -144,6 +144,8 @@ public class EditorTests : IDisposable
         Assert.Equal("Tile : 7", Game.Find<EditSceneHandler>("EditScene").currentTileCount.text);
 
         Generate("Drawn", "levelCount 2", "blockCount 2", "minBlockTile 3", "maxBlockTile 4");
+        Assert.Equal("Level - 1", Title);
+        Assert.Equal(Shape(Package("Drawn")[0]), Shape(Current));
 
         // Drawn from column 2 (even), row 1: a 3 x 3 board, (1, 1) the hinder, (2, 2) erased.
         foreach (Data.Level l in Package("Drawn"))

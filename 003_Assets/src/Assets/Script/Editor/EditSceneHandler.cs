@@ -189,9 +189,9 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         generator.GeneratorLevel(conditions.packageName, conditions.levelCount, conditions.widthMin, conditions.widthMax, conditions.heightMin, conditions.heightMax, conditions.minBlockTile, conditions.maxBlockTile, conditions.blockCount, conditions.overlapBlockCount, conditions.isDouble, conditions.isRotate, conditions.isFake, conditions.fakeCount, isCustom, mapData, -1);
         LoadPackage(conditions.packageName);
         level = editPackage.levels[index - 1];
-        LoadLevel();
         isCustom = true;
         OnClickEdit();
+        LoadLevel();
     }
 
     void OnClickAddGenerator(int index)
@@ -204,9 +204,9 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         generator.GeneratorLevel(conditions.packageName, conditions.levelCount, conditions.widthMin, conditions.widthMax, conditions.heightMin, conditions.heightMax, conditions.minBlockTile, conditions.maxBlockTile, conditions.blockCount, conditions.overlapBlockCount, conditions.isDouble, conditions.isRotate, conditions.isFake, conditions.fakeCount, isCustom, mapData, index - 1);
         LoadPackage(conditions.packageName);
         level = editPackage.levels[index - 1];
-        LoadLevel();
         isCustom = true;
         OnClickEdit();
+        LoadLevel();
     }
 
     void OnClickLoad(int index)
