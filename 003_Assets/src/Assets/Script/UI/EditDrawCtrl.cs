@@ -63,20 +63,18 @@ public class EditDrawCtrl : MonoBehaviour {
 		if (Input.GetKey(KeyCode.Mouse0))
 		{
 			Vector3 vec = Vector3.zero;
-			Touch touch = Input.GetTouch(0);
-			vec = touch.position;
+			vec = Input.mousePosition;
 			OnMouseLeftDrag(vec);
 		}else if (Input.GetKey(KeyCode.Mouse1))
 		{
 			Vector3 vec = Vector3.zero;			
-			Touch touch = Input.GetTouch(0);
-			vec = touch.position;
+			vec = Input.mousePosition;
 
 			OnMouseRightDrag(vec);
 		}else if (Input.GetKey(KeyCode.Mouse2))
 		{
 			Vector3 vec = Vector3.zero;
-			vec = Input.GetTouch(0).position;
+			vec = Input.mousePosition;
 			OnMouseWhillDrag(vec);
 		}
 	}
@@ -284,8 +282,8 @@ public class EditDrawCtrl : MonoBehaviour {
 			}
 		}
 
-		width = endX - startX + 1;
-		height = endY - startY + 1;	
+		width = Mathf.Max(0, endX - startX + 1);
+		height = Mathf.Max(0, endY - startY + 1);	
 		
 		board = new int[width][];
 		for (int x = 0; x < width; x ++) {
