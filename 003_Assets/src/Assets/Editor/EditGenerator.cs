@@ -917,7 +917,7 @@ public class EditGenerator
         generatorLevel[index].index = ShuppleList<byte>(list1).ToArray();
 
         /* Rotate 셔플 */
-        if (isRotate)
+        if (generatorLevel[index].isRotate)
         {
             List<byte> list2 = new List<byte>();
             for (int i = 0; i < generatorLevel[index].level.Length; i++)
@@ -937,7 +937,7 @@ public class EditGenerator
         {
             for (int i = 0; i < generatorLevels.Count; i++)
             {
-                generatorLevel.Insert(index, generatorLevels[i]);
+                generatorLevel.Insert(index + i, generatorLevels[i]);
             }
         }
         else
