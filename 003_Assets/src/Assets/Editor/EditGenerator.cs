@@ -111,11 +111,12 @@ public class EditGenerator
             }
         }
         /* 전체레벨생성 _levelCount 반복하며 수행 */
+        int failedRounds = 0;
         for (int z = 0; z < _levelCount; z++)
         {
             // 성공여부 bool
             bool isSuccess = false;
-            /* 각 레벨에 기능에 반복하며 수행 100번 수행해도 실패시 중단*/
+            /* 각 레벨에 기능에 반복하며 수행 100번 수행해도 실패시 -1 (100번째 실패시 중단) */
             for (int i = 0; i < 100; i++)
             {
                 /*  1. 게임판을 생성하고 생성된 게임판이 생성가능한 블록의 개수보다 적으면 다시 생성 */
@@ -145,9 +146,11 @@ public class EditGenerator
                     isSuccess = true;
                     break;
                 }
-                /*  모든 과정을 수행해도 만들 수 없는경우(애러 판정) 생성을 중단한다. */
+                /*  모든 과정을 수행해도 만들 수 없는경우(애러 판정) z-- 한다. */
             }
-            if (!isSuccess)
+            if (!isSuccess && ++failedRounds < 100)
+                z--;
+            else if (!isSuccess)
             {
                 Debug.LogError("Not Invalide");
                 return;
