@@ -84,6 +84,8 @@ namespace UnityEngine
 
         public static Touch GetTouch(int index)
         {
+            if (index >= touchCount)
+                throw new System.ArgumentException("Index out of bounds.");
             TouchPhase phase = GetMouseButtonDown(0) ? TouchPhase.Began : GetMouseButtonUp(0) ? TouchPhase.Ended
                 : moveFrame == Engine.Frame ? TouchPhase.Moved : TouchPhase.Stationary;
             return new Touch { position = mousePosition, phase = phase };
