@@ -148,12 +148,14 @@ public class EditGenerator
                 }
                 /*  모든 과정을 수행해도 만들 수 없는경우(애러 판정) z-- 한다. */
             }
-            if (!isSuccess && ++failedRounds < 100)
-                z--;
-            else if (!isSuccess)
+            if (!isSuccess)
             {
-                Debug.LogError("Not Invalide");
-                return;
+                if (++failedRounds >= 100)
+                {
+                    Debug.LogError("Not Invalide");
+                    return;
+                }
+                z--;
             }
         }
         Save(index);
