@@ -11,89 +11,76 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
     private static void Write(Data.Level obj, ProtoWriter dest)
     {
         if(obj.GetType() != typeof(Data.Level)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Level), obj.GetType());
-        int tmp1 = (int)obj.num;
-        if(tmp1 != default(int))
+        if(obj.num != default(int))
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteInt32(tmp1, dest);
+            ProtoBuf.ProtoWriter.WriteInt32(obj.num, dest);
         }
-        byte[][] tmp2 = (byte[][])obj.level;
-        if(tmp2 != null)
+        if(obj.level != null)
         {
-            foreach (byte[] tmp3 in tmp2)
+            foreach (byte[] item in obj.level)
             {
-                if(tmp3 != null)
+                if(item != null)
                 {
                     ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
-                    ProtoBuf.ProtoWriter.WriteBytes((byte[])tmp3, dest);
+                    ProtoBuf.ProtoWriter.WriteBytes(item, dest);
                 }
             }
         }
-        int tmp6 = (int)obj.width;
-        if(tmp6 != default(int))
+        if(obj.width != default(int))
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteInt32(tmp6, dest);
+            ProtoBuf.ProtoWriter.WriteInt32(obj.width, dest);
         }
-        int tmp7 = (int)obj.height;
-        if(tmp7 != default(int))
+        if(obj.height != default(int))
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteInt32(tmp7, dest);
+            ProtoBuf.ProtoWriter.WriteInt32(obj.height, dest);
         }
-        int tmp8 = (int)obj.blockcount;
-        if(tmp8 != default(int))
+        if(obj.blockcount != default(int))
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteInt32(tmp8, dest);
+            ProtoBuf.ProtoWriter.WriteInt32(obj.blockcount, dest);
         }
-        byte[] tmp9 = (byte[])obj.index;
-        if(tmp9 != null)
+        if(obj.index != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteBytes((byte[])tmp9, dest);
+            ProtoBuf.ProtoWriter.WriteBytes(obj.index, dest);
         }
-        byte[] tmp10 = (byte[])obj.hinder;
-        if(tmp10 != null)
+        if(obj.hinder != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteBytes((byte[])tmp10, dest);
+            ProtoBuf.ProtoWriter.WriteBytes(obj.hinder, dest);
         }
-        bool tmp11 = (bool)obj.isRotate;
-        if(tmp11)
+        if(obj.isRotate)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(8, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteBoolean((bool)tmp11, dest);
+            ProtoBuf.ProtoWriter.WriteBoolean(obj.isRotate, dest);
         }
-        bool tmp12 = (bool)obj.isDouble;
-        if(tmp12)
+        if(obj.isDouble)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(9, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteBoolean((bool)tmp12, dest);
+            ProtoBuf.ProtoWriter.WriteBoolean(obj.isDouble, dest);
         }
-        bool tmp13 = (bool)obj.isFake;
-        if(tmp13)
+        if(obj.isFake)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(10, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteBoolean((bool)tmp13, dest);
+            ProtoBuf.ProtoWriter.WriteBoolean(obj.isFake, dest);
         }
-        byte[] tmp14 = (byte[])obj.rotateIndex;
-        if(tmp14 != null)
+        if(obj.rotateIndex != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(11, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteBytes((byte[])tmp14, dest);
+            ProtoBuf.ProtoWriter.WriteBytes(obj.rotateIndex, dest);
         }
-        string tmp15 = (string)obj.author;
-        if(tmp15 != null)
+        if(obj.author != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(12, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp15, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.author, dest);
         }
-        string tmp16 = (string)obj.key;
-        if(tmp16 != null)
+        if(obj.key != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(100, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp16, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.key, dest);
         }
     }
     private static Data.Level Read(Data.Level obj, ProtoReader source)
@@ -107,11 +94,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            int tmp20 = source.ReadInt32();
-            obj.num = tmp20;
+            obj.num = source.ReadInt32();
             continue;
         }
         case 2:
@@ -119,7 +105,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             byte[][] oldArray = obj.level;
@@ -127,18 +113,15 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             int tail = source.FieldNumber;
             do
             {
-                byte[] tmp22 = ProtoReader.AppendBytes((byte[])null, source);
-                newItems.Add(tmp22);
+                newItems.Add(ProtoReader.AppendBytes(null, source));
             } while (source.TryReadFieldHeader(tail));
             int oldLen = oldArray == null ? 0 : oldArray.Length;
-            int existingLen = oldLen;
-            byte[][] tmp21 = new byte[existingLen + newItems.Count][];
-            if(oldLen != 0) oldArray.CopyTo(tmp21, 0);
-            newItems.CopyTo(tmp21, existingLen);
-            byte[][] tmp2 = tmp21;
-            if(tmp2 != null)
+            byte[][] value = new byte[oldLen + newItems.Count][];
+            if(oldLen != 0) oldArray.CopyTo(value, 0);
+            newItems.CopyTo(value, oldLen);
+            if(value != null)
             {
-                obj.level = tmp2;
+                obj.level = value;
             }
             continue;
         }
@@ -147,11 +130,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            int tmp23 = source.ReadInt32();
-            obj.width = tmp23;
+            obj.width = source.ReadInt32();
             continue;
         }
         case 4:
@@ -159,11 +141,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            int tmp24 = source.ReadInt32();
-            obj.height = tmp24;
+            obj.height = source.ReadInt32();
             continue;
         }
         case 5:
@@ -171,11 +152,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            int tmp25 = source.ReadInt32();
-            obj.blockcount = tmp25;
+            obj.blockcount = source.ReadInt32();
             continue;
         }
         case 6:
@@ -183,13 +163,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            byte[] tmp2 = ProtoReader.AppendBytes((byte[])obj.index, source);
-            if(tmp2 != null)
+            byte[] value = ProtoReader.AppendBytes(obj.index, source);
+            if(value != null)
             {
-                obj.index = tmp2;
+                obj.index = value;
             }
             continue;
         }
@@ -198,13 +178,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            byte[] tmp2 = ProtoReader.AppendBytes((byte[])obj.hinder, source);
-            if(tmp2 != null)
+            byte[] value = ProtoReader.AppendBytes(obj.hinder, source);
+            if(value != null)
             {
-                obj.hinder = tmp2;
+                obj.hinder = value;
             }
             continue;
         }
@@ -213,11 +193,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            bool tmp31 = source.ReadBoolean();
-            obj.isRotate = tmp31;
+            obj.isRotate = source.ReadBoolean();
             continue;
         }
         case 9:
@@ -225,11 +204,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            bool tmp32 = source.ReadBoolean();
-            obj.isDouble = tmp32;
+            obj.isDouble = source.ReadBoolean();
             continue;
         }
         case 10:
@@ -237,11 +215,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            bool tmp33 = source.ReadBoolean();
-            obj.isFake = tmp33;
+            obj.isFake = source.ReadBoolean();
             continue;
         }
         case 11:
@@ -249,13 +226,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            byte[] tmp2 = ProtoReader.AppendBytes((byte[])obj.rotateIndex, source);
-            if(tmp2 != null)
+            byte[] value = ProtoReader.AppendBytes(obj.rotateIndex, source);
+            if(value != null)
             {
-                obj.rotateIndex = tmp2;
+                obj.rotateIndex = value;
             }
             continue;
         }
@@ -264,13 +241,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp2 = source.ReadString();
-            if(tmp2 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.author = tmp2;
+                obj.author = value;
             }
             continue;
         }
@@ -279,13 +256,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp2 = source.ReadString();
-            if(tmp2 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.key = tmp2;
+                obj.key = value;
             }
             continue;
         }
@@ -294,7 +271,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Level result = new Data.Level();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             source.SkipField();
@@ -304,7 +281,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
         if(obj == null)
         {
             Data.Level result = new Data.Level();
-            ProtoReader.NoteObject((object)result, source);
+            ProtoReader.NoteObject(result, source);
             obj = result;
         }
         return obj;
@@ -312,11 +289,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
     private static void Write(Data.Options obj, ProtoWriter dest)
     {
         if(obj.GetType() != typeof(Data.Options)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Options), obj.GetType());
-        string tmp57 = (string)obj.key;
-        if(tmp57 != null)
+        if(obj.key != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(100, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp57, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.key, dest);
         }
     }
     private static Data.Options Read(Data.Options obj, ProtoReader source)
@@ -330,13 +306,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Options result = new Data.Options();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp67 = source.ReadString();
-            if(tmp67 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.key = tmp67;
+                obj.key = value;
             }
             continue;
         }
@@ -345,7 +321,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Options result = new Data.Options();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             source.SkipField();
@@ -355,7 +331,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
         if(obj == null)
         {
             Data.Options result = new Data.Options();
-            ProtoReader.NoteObject((object)result, source);
+            ProtoReader.NoteObject(result, source);
             obj = result;
         }
         return obj;
@@ -363,85 +339,73 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
     private static void Write(Data.Package obj, ProtoWriter dest)
     {
         if(obj.GetType() != typeof(Data.Package)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Package), obj.GetType());
-        string tmp68 = (string)obj.name;
-        if(tmp68 != null)
+        if(obj.name != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp68, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.name, dest);
         }
-        string tmp69 = (string)obj.display;
-        if(tmp69 != null)
+        if(obj.display != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp69, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.display, dest);
         }
-        string tmp70 = (string)obj.desc;
-        if(tmp70 != null)
+        if(obj.desc != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp70, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.desc, dest);
         }
-        string tmp71 = (string)obj.unLockCondition;
-        if(tmp71 != null)
+        if(obj.unLockCondition != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp71, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.unLockCondition, dest);
         }
-        string tmp72 = (string)obj.unLockTarget;
-        if(tmp72 != null)
+        if(obj.unLockTarget != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp72, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.unLockTarget, dest);
         }
-        string tmp73 = (string)obj.iap;
-        if(tmp73 != null)
+        if(obj.iap != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp73, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.iap, dest);
         }
-        string tmp74 = (string)obj.achieveKey;
-        if(tmp74 != null)
+        if(obj.achieveKey != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp74, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.achieveKey, dest);
         }
-        bool tmp75 = (bool)obj.isRotateMode;
-        if(tmp75)
+        if(obj.isRotateMode)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(8, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteBoolean((bool)tmp75, dest);
+            ProtoBuf.ProtoWriter.WriteBoolean(obj.isRotateMode, dest);
         }
-        int tmp76 = (int)obj.updateNumber;
-        if(tmp76 != default(int))
+        if(obj.updateNumber != default(int))
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(9, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteInt32(tmp76, dest);
+            ProtoBuf.ProtoWriter.WriteInt32(obj.updateNumber, dest);
         }
-        bool tmp77 = (bool)obj.isDaily;
-        if(tmp77)
+        if(obj.isDaily)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(10, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteBoolean((bool)tmp77, dest);
+            ProtoBuf.ProtoWriter.WriteBoolean(obj.isDaily, dest);
         }
-        Data.Level[] tmp78 = (Data.Level[])obj.levels;
-        if(tmp78 != null)
+        if(obj.levels != null)
         {
-            foreach (Data.Level tmp79 in tmp78)
+            foreach (Data.Level item in obj.levels)
             {
-                if(tmp79 != null)
+                if(item != null)
                 {
                     ProtoBuf.ProtoWriter.WriteFieldHeader(50, ProtoBuf.WireType.String, dest);
-                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)tmp79, dest);
-                    Write((Data.Level)tmp79, dest);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, dest);
+                    Write(item, dest);
                     ProtoBuf.ProtoWriter.EndSubItem(token, dest);
                 }
             }
         }
-        string tmp80 = (string)obj.key;
-        if(tmp80 != null)
+        if(obj.key != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(100, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp80, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.key, dest);
         }
     }
     private static Data.Package Read(Data.Package obj, ProtoReader source)
@@ -455,13 +419,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp90 = source.ReadString();
-            if(tmp90 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.name = tmp90;
+                obj.name = value;
             }
             continue;
         }
@@ -470,13 +434,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp91 = source.ReadString();
-            if(tmp91 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.display = tmp91;
+                obj.display = value;
             }
             continue;
         }
@@ -485,13 +449,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp92 = source.ReadString();
-            if(tmp92 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.desc = tmp92;
+                obj.desc = value;
             }
             continue;
         }
@@ -500,13 +464,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp93 = source.ReadString();
-            if(tmp93 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.unLockCondition = tmp93;
+                obj.unLockCondition = value;
             }
             continue;
         }
@@ -515,13 +479,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp94 = source.ReadString();
-            if(tmp94 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.unLockTarget = tmp94;
+                obj.unLockTarget = value;
             }
             continue;
         }
@@ -530,13 +494,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp95 = source.ReadString();
-            if(tmp95 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.iap = tmp95;
+                obj.iap = value;
             }
             continue;
         }
@@ -545,13 +509,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp96 = source.ReadString();
-            if(tmp96 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.achieveKey = tmp96;
+                obj.achieveKey = value;
             }
             continue;
         }
@@ -560,11 +524,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            bool tmp97 = source.ReadBoolean();
-            obj.isRotateMode = tmp97;
+            obj.isRotateMode = source.ReadBoolean();
             continue;
         }
         case 9:
@@ -572,11 +535,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            int tmp98 = source.ReadInt32();
-            obj.updateNumber = tmp98;
+            obj.updateNumber = source.ReadInt32();
             continue;
         }
         case 10:
@@ -584,11 +546,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            bool tmp99 = source.ReadBoolean();
-            obj.isDaily = tmp99;
+            obj.isDaily = source.ReadBoolean();
             continue;
         }
         case 50:
@@ -596,28 +557,26 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            Data.Level[] oldArray = (Data.Level[])obj.levels;
+            Data.Level[] oldArray = obj.levels;
             List<Data.Level> newItems = new List<Data.Level>();
             int tail = source.FieldNumber;
             do
             {
                 ProtoBuf.SubItemToken token = ProtoReader.StartSubItem(source);
-                Data.Level tmp101 = Read((Data.Level)null, source);
+                Data.Level item = Read((Data.Level)null, source);
                 ProtoReader.EndSubItem(token, source);
-                newItems.Add(tmp101);
+                newItems.Add(item);
             } while (source.TryReadFieldHeader(tail));
             int oldLen = oldArray == null ? 0 : oldArray.Length;
-            int existingLen = oldLen;
-            Data.Level[] tmp100 = new Data.Level[existingLen + newItems.Count];
-            if(oldLen != 0) oldArray.CopyTo(tmp100, 0);
-            newItems.CopyTo(tmp100, existingLen);
-            Data.Level[] tmp2 = tmp100;
-            if(tmp2 != null)
+            Data.Level[] value = new Data.Level[oldLen + newItems.Count];
+            if(oldLen != 0) oldArray.CopyTo(value, 0);
+            newItems.CopyTo(value, oldLen);
+            if(value != null)
             {
-                obj.levels = tmp2;
+                obj.levels = value;
             }
             continue;
         }
@@ -626,13 +585,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp102 = source.ReadString();
-            if(tmp102 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.key = tmp102;
+                obj.key = value;
             }
             continue;
         }
@@ -641,7 +600,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Package result = new Data.Package();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             source.SkipField();
@@ -651,7 +610,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
         if(obj == null)
         {
             Data.Package result = new Data.Package();
-            ProtoReader.NoteObject((object)result, source);
+            ProtoReader.NoteObject(result, source);
             obj = result;
         }
         return obj;
@@ -659,71 +618,60 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
     private static void Write(Data.Quest obj, ProtoWriter dest)
     {
         if(obj.GetType() != typeof(Data.Quest)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Quest), obj.GetType());
-        int tmp103 = (int)obj.num;
-        if(tmp103 != default(int))
+        if(obj.num != default(int))
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteInt32(tmp103, dest);
+            ProtoBuf.ProtoWriter.WriteInt32(obj.num, dest);
         }
-        string tmp104 = (string)obj.title;
-        if(tmp104 != null)
+        if(obj.title != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp104, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.title, dest);
         }
-        string tmp105 = (string)obj.desc;
-        if(tmp105 != null)
+        if(obj.desc != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp105, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.desc, dest);
         }
-        string tmp106 = (string)obj.completemessage;
-        if(tmp106 != null)
+        if(obj.completemessage != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp106, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.completemessage, dest);
         }
-        string tmp107 = (string)obj.successmethod;
-        if(tmp107 != null)
+        if(obj.successmethod != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp107, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.successmethod, dest);
         }
-        string tmp108 = (string)obj.cleartarget;
-        if(tmp108 != null)
+        if(obj.cleartarget != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp108, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.cleartarget, dest);
         }
-        string tmp109 = (string)obj.reward;
-        if(tmp109 != null)
+        if(obj.reward != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp109, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.reward, dest);
         }
-        int tmp110 = (int)obj.rewardCount;
-        if(tmp110 != default(int))
+        if(obj.rewardCount != default(int))
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(8, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteInt32(tmp110, dest);
+            ProtoBuf.ProtoWriter.WriteInt32(obj.rewardCount, dest);
         }
-        string tmp111 = (string)obj.action;
-        if(tmp111 != null)
+        if(obj.action != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(9, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp111, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.action, dest);
         }
-        int tmp112 = (int)obj.updateNumber;
-        if(tmp112 != default(int))
+        if(obj.updateNumber != default(int))
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(10, ProtoBuf.WireType.Variant, dest);
-            ProtoBuf.ProtoWriter.WriteInt32(tmp112, dest);
+            ProtoBuf.ProtoWriter.WriteInt32(obj.updateNumber, dest);
         }
-        string tmp113 = (string)obj.key;
-        if(tmp113 != null)
+        if(obj.key != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(100, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp113, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.key, dest);
         }
     }
     private static Data.Quest Read(Data.Quest obj, ProtoReader source)
@@ -737,11 +685,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            int tmp123 = source.ReadInt32();
-            obj.num = tmp123;
+            obj.num = source.ReadInt32();
             continue;
         }
         case 2:
@@ -749,13 +696,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp124 = source.ReadString();
-            if(tmp124 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.title = tmp124;
+                obj.title = value;
             }
             continue;
         }
@@ -764,13 +711,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp125 = source.ReadString();
-            if(tmp125 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.desc = tmp125;
+                obj.desc = value;
             }
             continue;
         }
@@ -779,13 +726,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp126 = source.ReadString();
-            if(tmp126 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.completemessage = tmp126;
+                obj.completemessage = value;
             }
             continue;
         }
@@ -794,13 +741,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp127 = source.ReadString();
-            if(tmp127 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.successmethod = tmp127;
+                obj.successmethod = value;
             }
             continue;
         }
@@ -809,13 +756,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp128 = source.ReadString();
-            if(tmp128 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.cleartarget = tmp128;
+                obj.cleartarget = value;
             }
             continue;
         }
@@ -824,13 +771,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp129 = source.ReadString();
-            if(tmp129 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.reward = tmp129;
+                obj.reward = value;
             }
             continue;
         }
@@ -839,11 +786,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            int tmp130 = source.ReadInt32();
-            obj.rewardCount = tmp130;
+            obj.rewardCount = source.ReadInt32();
             continue;
         }
         case 9:
@@ -851,13 +797,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp131 = source.ReadString();
-            if(tmp131 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.action = tmp131;
+                obj.action = value;
             }
             continue;
         }
@@ -866,11 +812,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            int tmp132 = source.ReadInt32();
-            obj.updateNumber = tmp132;
+            obj.updateNumber = source.ReadInt32();
             continue;
         }
         case 100:
@@ -878,13 +823,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp133 = source.ReadString();
-            if(tmp133 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.key = tmp133;
+                obj.key = value;
             }
             continue;
         }
@@ -893,7 +838,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Quest result = new Data.Quest();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             source.SkipField();
@@ -903,7 +848,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
         if(obj == null)
         {
             Data.Quest result = new Data.Quest();
-            ProtoReader.NoteObject((object)result, source);
+            ProtoReader.NoteObject(result, source);
             obj = result;
         }
         return obj;
@@ -911,68 +856,62 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
     private static void Write(Data.Root obj, ProtoWriter dest)
     {
         if(obj.GetType() != typeof(Data.Root)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Root), obj.GetType());
-        Data.Options tmp134 = (Data.Options)obj.options;
-        if(tmp134 != null)
+        if(obj.options != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)tmp134, dest);
-            Write((Data.Options)tmp134, dest);
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(obj.options, dest);
+            Write(obj.options, dest);
             ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
-        Data.TutorialData tmp135 = (Data.TutorialData)obj.tutorialdata;
-        if(tmp135 != null)
+        if(obj.tutorialdata != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
-            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)tmp135, dest);
-            Write((Data.TutorialData)tmp135, dest);
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(obj.tutorialdata, dest);
+            Write(obj.tutorialdata, dest);
             ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
-        Data.UserData tmp136 = (Data.UserData)obj.userdata;
-        if(tmp136 != null)
+        if(obj.userdata != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, dest);
-            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)tmp136, dest);
-            Write((Data.UserData)tmp136, dest);
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(obj.userdata, dest);
+            Write(obj.userdata, dest);
             ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
-        Data.Package[] tmp137 = (Data.Package[])obj.packages;
-        if(tmp137 != null)
+        if(obj.packages != null)
         {
-            foreach (Data.Package tmp138 in tmp137)
+            foreach (Data.Package item in obj.packages)
             {
-                if(tmp138 != null)
+                if(item != null)
                 {
                     ProtoBuf.ProtoWriter.WriteFieldHeader(10, ProtoBuf.WireType.String, dest);
-                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)tmp138, dest);
-                    Write((Data.Package)tmp138, dest);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, dest);
+                    Write(item, dest);
                     ProtoBuf.ProtoWriter.EndSubItem(token, dest);
                 }
             }
         }
-        Data.Quest[] tmp139 = (Data.Quest[])obj.quests;
-        if(tmp139 != null)
+        if(obj.quests != null)
         {
-            foreach (Data.Quest tmp140 in tmp139)
+            foreach (Data.Quest item in obj.quests)
             {
-                if(tmp140 != null)
+                if(item != null)
                 {
                     ProtoBuf.ProtoWriter.WriteFieldHeader(20, ProtoBuf.WireType.String, dest);
-                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)tmp140, dest);
-                    Write((Data.Quest)tmp140, dest);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, dest);
+                    Write(item, dest);
                     ProtoBuf.ProtoWriter.EndSubItem(token, dest);
                 }
             }
         }
-        Data.Package[] tmp141 = (Data.Package[])obj.multipackages;
-        if(tmp141 != null)
+        if(obj.multipackages != null)
         {
-            foreach (Data.Package tmp142 in tmp141)
+            foreach (Data.Package item in obj.multipackages)
             {
-                if(tmp142 != null)
+                if(item != null)
                 {
                     ProtoBuf.ProtoWriter.WriteFieldHeader(30, ProtoBuf.WireType.String, dest);
-                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)tmp142, dest);
-                    Write((Data.Package)tmp142, dest);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, dest);
+                    Write(item, dest);
                     ProtoBuf.ProtoWriter.EndSubItem(token, dest);
                 }
             }
@@ -989,16 +928,15 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Root result = new Data.Root();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             ProtoBuf.SubItemToken token = ProtoReader.StartSubItem(source);
-            Data.Options tmp146 = Read((Data.Options)obj.options, source);
+            Data.Options value = Read(obj.options, source);
             ProtoReader.EndSubItem(token, source);
-            Data.Options tmp2 = (Data.Options)tmp146;
-            if(tmp2 != null)
+            if(value != null)
             {
-                obj.options = tmp2;
+                obj.options = value;
             }
             continue;
         }
@@ -1007,16 +945,15 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Root result = new Data.Root();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             ProtoBuf.SubItemToken token = ProtoReader.StartSubItem(source);
-            Data.TutorialData tmp147 = Read((Data.TutorialData)obj.tutorialdata, source);
+            Data.TutorialData value = Read(obj.tutorialdata, source);
             ProtoReader.EndSubItem(token, source);
-            Data.TutorialData tmp2 = (Data.TutorialData)tmp147;
-            if(tmp2 != null)
+            if(value != null)
             {
-                obj.tutorialdata = tmp2;
+                obj.tutorialdata = value;
             }
             continue;
         }
@@ -1025,16 +962,15 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Root result = new Data.Root();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             ProtoBuf.SubItemToken token = ProtoReader.StartSubItem(source);
-            Data.UserData tmp148 = Read((Data.UserData)obj.userdata, source);
+            Data.UserData value = Read(obj.userdata, source);
             ProtoReader.EndSubItem(token, source);
-            Data.UserData tmp2 = (Data.UserData)tmp148;
-            if(tmp2 != null)
+            if(value != null)
             {
-                obj.userdata = tmp2;
+                obj.userdata = value;
             }
             continue;
         }
@@ -1043,28 +979,26 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Root result = new Data.Root();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            Data.Package[] oldArray = (Data.Package[])obj.packages;
+            Data.Package[] oldArray = obj.packages;
             List<Data.Package> newItems = new List<Data.Package>();
             int tail = source.FieldNumber;
             do
             {
                 ProtoBuf.SubItemToken token = ProtoReader.StartSubItem(source);
-                Data.Package tmp150 = Read((Data.Package)null, source);
+                Data.Package item = Read((Data.Package)null, source);
                 ProtoReader.EndSubItem(token, source);
-                newItems.Add(tmp150);
+                newItems.Add(item);
             } while (source.TryReadFieldHeader(tail));
             int oldLen = oldArray == null ? 0 : oldArray.Length;
-            int existingLen = oldLen;
-            Data.Package[] tmp149 = new Data.Package[existingLen + newItems.Count];
-            if(oldLen != 0) oldArray.CopyTo(tmp149, 0);
-            newItems.CopyTo(tmp149, existingLen);
-            Data.Package[] tmp2 = tmp149;
-            if(tmp2 != null)
+            Data.Package[] value = new Data.Package[oldLen + newItems.Count];
+            if(oldLen != 0) oldArray.CopyTo(value, 0);
+            newItems.CopyTo(value, oldLen);
+            if(value != null)
             {
-                obj.packages = tmp2;
+                obj.packages = value;
             }
             continue;
         }
@@ -1073,28 +1007,26 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Root result = new Data.Root();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            Data.Quest[] oldArray = (Data.Quest[])obj.quests;
+            Data.Quest[] oldArray = obj.quests;
             List<Data.Quest> newItems = new List<Data.Quest>();
             int tail = source.FieldNumber;
             do
             {
                 ProtoBuf.SubItemToken token = ProtoReader.StartSubItem(source);
-                Data.Quest tmp152 = Read((Data.Quest)null, source);
+                Data.Quest item = Read((Data.Quest)null, source);
                 ProtoReader.EndSubItem(token, source);
-                newItems.Add(tmp152);
+                newItems.Add(item);
             } while (source.TryReadFieldHeader(tail));
             int oldLen = oldArray == null ? 0 : oldArray.Length;
-            int existingLen = oldLen;
-            Data.Quest[] tmp151 = new Data.Quest[existingLen + newItems.Count];
-            if(oldLen != 0) oldArray.CopyTo(tmp151, 0);
-            newItems.CopyTo(tmp151, existingLen);
-            Data.Quest[] tmp2 = tmp151;
-            if(tmp2 != null)
+            Data.Quest[] value = new Data.Quest[oldLen + newItems.Count];
+            if(oldLen != 0) oldArray.CopyTo(value, 0);
+            newItems.CopyTo(value, oldLen);
+            if(value != null)
             {
-                obj.quests = tmp2;
+                obj.quests = value;
             }
             continue;
         }
@@ -1103,28 +1035,26 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Root result = new Data.Root();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            Data.Package[] oldArray = (Data.Package[])obj.multipackages;
+            Data.Package[] oldArray = obj.multipackages;
             List<Data.Package> newItems = new List<Data.Package>();
             int tail = source.FieldNumber;
             do
             {
                 ProtoBuf.SubItemToken token = ProtoReader.StartSubItem(source);
-                Data.Package tmp154 = Read((Data.Package)null, source);
+                Data.Package item = Read((Data.Package)null, source);
                 ProtoReader.EndSubItem(token, source);
-                newItems.Add(tmp154);
+                newItems.Add(item);
             } while (source.TryReadFieldHeader(tail));
             int oldLen = oldArray == null ? 0 : oldArray.Length;
-            int existingLen = oldLen;
-            Data.Package[] tmp153 = new Data.Package[existingLen + newItems.Count];
-            if(oldLen != 0) oldArray.CopyTo(tmp153, 0);
-            newItems.CopyTo(tmp153, existingLen);
-            Data.Package[] tmp2 = tmp153;
-            if(tmp2 != null)
+            Data.Package[] value = new Data.Package[oldLen + newItems.Count];
+            if(oldLen != 0) oldArray.CopyTo(value, 0);
+            newItems.CopyTo(value, oldLen);
+            if(value != null)
             {
-                obj.multipackages = tmp2;
+                obj.multipackages = value;
             }
             continue;
         }
@@ -1133,7 +1063,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.Root result = new Data.Root();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             source.SkipField();
@@ -1143,7 +1073,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
         if(obj == null)
         {
             Data.Root result = new Data.Root();
-            ProtoReader.NoteObject((object)result, source);
+            ProtoReader.NoteObject(result, source);
             obj = result;
         }
         return obj;
@@ -1151,11 +1081,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
     private static void Write(Data.TutorialData obj, ProtoWriter dest)
     {
         if(obj.GetType() != typeof(Data.TutorialData)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.TutorialData), obj.GetType());
-        string tmp155 = (string)obj.key;
-        if(tmp155 != null)
+        if(obj.key != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(100, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp155, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.key, dest);
         }
     }
     private static Data.TutorialData Read(Data.TutorialData obj, ProtoReader source)
@@ -1169,13 +1098,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.TutorialData result = new Data.TutorialData();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp165 = source.ReadString();
-            if(tmp165 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.key = tmp165;
+                obj.key = value;
             }
             continue;
         }
@@ -1184,7 +1113,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.TutorialData result = new Data.TutorialData();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             source.SkipField();
@@ -1194,7 +1123,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
         if(obj == null)
         {
             Data.TutorialData result = new Data.TutorialData();
-            ProtoReader.NoteObject((object)result, source);
+            ProtoReader.NoteObject(result, source);
             obj = result;
         }
         return obj;
@@ -1202,11 +1131,10 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
     private static void Write(Data.UserData obj, ProtoWriter dest)
     {
         if(obj.GetType() != typeof(Data.UserData)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.UserData), obj.GetType());
-        string tmp166 = (string)obj.key;
-        if(tmp166 != null)
+        if(obj.key != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(100, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString((string)tmp166, dest);
+            ProtoBuf.ProtoWriter.WriteString(obj.key, dest);
         }
     }
     private static Data.UserData Read(Data.UserData obj, ProtoReader source)
@@ -1220,13 +1148,13 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.UserData result = new Data.UserData();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
-            string tmp176 = source.ReadString();
-            if(tmp176 != null)
+            string value = source.ReadString();
+            if(value != null)
             {
-                obj.key = tmp176;
+                obj.key = value;
             }
             continue;
         }
@@ -1235,7 +1163,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
             if(obj == null)
             {
                 Data.UserData result = new Data.UserData();
-                ProtoReader.NoteObject((object)result, source);
+                ProtoReader.NoteObject(result, source);
                 obj = result;
             }
             source.SkipField();
@@ -1245,7 +1173,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel
         if(obj == null)
         {
             Data.UserData result = new Data.UserData();
-            ProtoReader.NoteObject((object)result, source);
+            ProtoReader.NoteObject(result, source);
             obj = result;
         }
         return obj;
