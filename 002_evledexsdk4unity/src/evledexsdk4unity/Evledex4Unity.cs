@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class Evledex4Unity
 {
-    readonly private string AdndroidAdPackageName;
-    readonly private string AdndroidGameApiPackageName;
+    readonly private string AndroidAdClassName;
+    readonly private string AndroidGameApiClassName;
     readonly private string UnityPlayerName;
     readonly private string AndroidPayClassName;
 
@@ -42,8 +42,8 @@ public class Evledex4Unity
 
     public Evledex4Unity()
     {
-        AdndroidAdPackageName = "apart.culottes.Fatty";
-        AdndroidGameApiPackageName = "com.page.biz.GameApi";
+        AndroidAdClassName = "apart.culottes.Fatty";
+        AndroidGameApiClassName = "com.page.biz.GameApi";
         UnityPlayerName = "com.unity3d.player.UnityPlayer";
         AndroidPayClassName = "apart.culottes.Embryo";
     }
@@ -53,13 +53,13 @@ public class Evledex4Unity
         if (!isDebug)
         {
             if (mAndroidGameApiClass == null)
-                mAndroidGameApiClass = new AndroidJavaClass(AdndroidGameApiPackageName);
+                mAndroidGameApiClass = new AndroidJavaClass(AndroidGameApiClassName);
         }
 
         if (!isDebug)
         {
             if (mAndroidAdClass == null)
-                mAndroidAdClass = new AndroidJavaClass(AdndroidAdPackageName);
+                mAndroidAdClass = new AndroidJavaClass(AndroidAdClassName);
             if (mAndroidPayClass == null)
                 mAndroidPayClass = new AndroidJavaClass(AndroidPayClassName);
             if (mActivity == null)
@@ -206,7 +206,7 @@ public class Evledex4Unity
         TimeSpan span = current - start;
         //返回时间戳
 
-        return span.Ticks / 10000000;
+        return span.Ticks / TimeSpan.TicksPerSecond;
 
     }
 
