@@ -202,11 +202,11 @@ public class EditGenerator
 
         for (int i = 0; i < shapeCount; i++)
         {
-            int W = Random.Range(0, width);
-            int H = Random.Range(0, height);
-            if (board[W][H] == 0)
+            int x = Random.Range(0, width);
+            int y = Random.Range(0, height);
+            if (board[x][y] == 0)
             {
-                board[W][H] = -1;
+                board[x][y] = -1;
             }
             else
             {
@@ -283,29 +283,29 @@ public class EditGenerator
     }
 
     /* 같은 레벨 2개가 생성되있는지 확인 */
-    private bool IsTwoEqualsBlock(byte[][] _board = null)
+    private bool IsTwoEqualsBlock(byte[][] _level = null)
     {
-        byte[][] board;
-        if (_board == null)
-            board = Copy2(ConvertLevel());
+        byte[][] blocks;
+        if (_level == null)
+            blocks = Copy2(ConvertLevel());
         else
         {
-            board = Copy2(_board);
+            blocks = Copy2(_level);
         }
-        for (int i = 0; i < board.GetLength(0); i++)
+        for (int i = 0; i < blocks.GetLength(0); i++)
         {
-            byte a = board[i][0];
-            for (int j = 0; j < board[i].Length; j++)
+            byte a = blocks[i][0];
+            for (int j = 0; j < blocks[i].Length; j++)
             {
-                board[i][j] -= a;
+                blocks[i][j] -= a;
             }
         }
-        for (int i = 0; i < board.Length; i++)
+        for (int i = 0; i < blocks.Length; i++)
         {
             int count = 0;
-            for (int j = i + 1; j < board.Length; j++)
+            for (int j = i + 1; j < blocks.Length; j++)
             {
-                if (isSameArray(board[i], board[j]))
+                if (isSameArray(blocks[i], blocks[j]))
                 {
                     count++;
                 }
@@ -361,7 +361,7 @@ public class EditGenerator
             }
             return true;
         }
-        int a = 1;
+        int tileCount = 1;
         int tryCount = 0;
         while (true)
         {
@@ -556,7 +556,7 @@ public class EditGenerator
                 /*  6. 성공했을 경우 개수 증가(no일 경우 횟수 증가) */
                 if (isSuccess)
                 {
-                    a++;
+                    tileCount++;
                     if (VacancyGroup(copyBoard).Count > vacancyPermitCount)
                     {
                         return false;
@@ -575,7 +575,7 @@ public class EditGenerator
                 return false;
             }
             /*  실제로 보드에 블록을 만드는 과정 */
-            if (a == count)
+            if (tileCount == count)
             {
                 if (isRotate)
                 {
@@ -802,9 +802,7 @@ public class EditGenerator
         {
             list.Add(vacancyGroup[index][i]);
         }
-        Point point = list[Random.Range(0, list.Count)];
-
-        return point;
+        return list[Random.Range(0, list.Count)];
     }
     private List<T> ShuppleList<T>(List<T> suppleTarget)
     {
@@ -1184,7 +1182,7 @@ public class EditGenerator
         Point start = new Point(Random.Range(0, width), Random.Range(0, height));
         startPointList.Add(start);
         resultBoard[start.x][start.y] = 1;
-        int a = 1;
+        int tileCount = 1;
         while (true)
         {
             int index = Random.Range(0, startPointList.Count);
@@ -1368,7 +1366,7 @@ public class EditGenerator
                 /*  6. 성공했을 경우 개수 증가(no일 경우 횟수 증가) */
                 if (isSuccess)
                 {
-                    a++;
+                    tileCount++;
                     break;
                 }
             }
@@ -1377,7 +1375,7 @@ public class EditGenerator
             {
                 startPointList.RemoveAt(index);
             }
-            if (a == count)
+            if (tileCount == count)
             {
                 break;
             }

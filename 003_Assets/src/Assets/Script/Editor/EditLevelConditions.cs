@@ -106,20 +106,20 @@ public class EditLevelConditions : MonoBehaviour
         {
             string packageName = DataContainer<Data.Root>.Data.packages[i].name;
             packageName = packageName.Replace("_", string.Empty);
-            string file = "Assets/Data/text/" + packDir + "/000_NORMAL/" + i.ToString("D3") + "_" + packageName;
+            string packageDir = "Assets/Data/text/" + packDir + "/000_NORMAL/" + i.ToString("D3") + "_" + packageName;
             Data.Level[] levels = DataContainer<Data.Root>.Data.packages[i].levels;
-            if (!Directory.Exists(file))
+            if (!Directory.Exists(packageDir))
             {
-                Directory.CreateDirectory(file);
+                Directory.CreateDirectory(packageDir);
             }
             for (int j = 0; j < levels.Length; j++)
             {
-                string fd = file + "/" + (j + 1).ToString() + ".txt";
-                using (Stream s = File.Create(fd))
+                string levelFile = packageDir + "/" + (j + 1).ToString() + ".txt";
+                using (Stream s = File.Create(levelFile))
                 { }
 
                 string txt = JsonUtility.ToJson(levels[j]);
-                File.WriteAllText(fd, txt);
+                File.WriteAllText(levelFile, txt);
             }
         }
     }

@@ -46,20 +46,20 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     void LoadPackage(string packageName)
     {
         string s = null;
-        Data.Level[] temp;
+        Data.Level[] levels;
         try
         {
             s = JsonFileSystem.Read(packageName + "_package");
-            temp = JsonReader.Deserialize<Data.Level[]>(s);
+            levels = JsonReader.Deserialize<Data.Level[]>(s);
         }
         catch (System.IO.FileNotFoundException e)
         {
             Debug.Log(e);
-            temp = new Data.Level[0];
+            levels = new Data.Level[0];
         }
 
         editPackage = new Data.Package();
-        editPackage.levels = temp;
+        editPackage.levels = levels;
         for (int i = 0; i < editPackage.levels.Length; i++)
         {
             editPackage.levels[i].num = i;

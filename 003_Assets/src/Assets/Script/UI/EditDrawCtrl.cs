@@ -62,20 +62,13 @@ public class EditDrawCtrl : MonoBehaviour {
 	{
 		if (Input.GetKey(KeyCode.Mouse0))
 		{
-			Vector3 vec = Vector3.zero;
-			vec = Input.mousePosition;
-			OnMouseLeftDrag(vec);
+			OnMouseLeftDrag(Input.mousePosition);
 		}else if (Input.GetKey(KeyCode.Mouse1))
 		{
-			Vector3 vec = Vector3.zero;			
-			vec = Input.mousePosition;
-
-			OnMouseRightDrag(vec);
+			OnMouseRightDrag(Input.mousePosition);
 		}else if (Input.GetKey(KeyCode.Mouse2))
 		{
-			Vector3 vec = Vector3.zero;
-			vec = Input.mousePosition;
-			OnMouseWhillDrag(vec);
+			OnMouseWhillDrag(Input.mousePosition);
 		}
 	}
 
