@@ -139,8 +139,8 @@ public class RotateTutorialPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             }
         });
 
-        Vector3 blockTargetPos = new Vector3(0, 0, 60);
-        param = new TweenParms().Prop("localEulerAngles", blockTargetPos);
+        Vector3 blockTargetAngles = new Vector3(0, 0, 60);
+        param = new TweenParms().Prop("localEulerAngles", blockTargetAngles);
         sequence.Insert(delay + 0.5f, HOTween.To(transformBlock, 0.2f, param));
 
         sequence.InsertCallback(delay + 0.5f, () =>

@@ -22,8 +22,7 @@ public class RotateUnLockPackagePopupHandler : MonoBehaviour, IPopupWnd, IHandle
 	#region IPopupWnd implementation
 	public void OnEnterPopup (object param)
 	{
-		string price = ServerPrice.GetItemPrice("rotatemode");
-		itemPrice.text = price;
+		itemPrice.text = ServerPrice.GetItemPrice("rotatemode");
 		itemPrice.Commit();
 		itemPrice.SetTextScale(7);
 

@@ -69,12 +69,9 @@ public class SpecialSalePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	public void AnimatePopupShow()
 	{
 		HOTween.Kill(form.name);
-		Vector3 startAnchoredPos = form.transform.localScale;
-		startAnchoredPos = Vector3.zero;
-		form.transform.localScale = startAnchoredPos;
+		form.transform.localScale = Vector3.zero;
 	
-		Vector3 startPos = giftIconPos;
-		form.transform.position = startPos;
+		form.transform.position = giftIconPos;
 
 		Animate(0.8f, 0.5f, Vector3.one, bgTransform.position);
 	}
@@ -86,7 +83,7 @@ public class SpecialSalePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		Animate(0.5f, 0.3f, Vector3.zero, giftIconPos, callback);
 	}
 	
-	private void Animate(float time, float time2, Vector3 startPos, Vector3 destPos, Action callback = null)
+	private void Animate(float amplitude, float period, Vector3 targetScale, Vector3 destPos, Action callback = null)
 	{
 		SequenceParms parms = null;
 		if(callback == null)
@@ -98,7 +95,7 @@ public class SpecialSalePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		var ease = EaseType.Linear;
 		destPos.z = 0;
 		TweenParms tmp = null;
-		tmp = new TweenParms().Prop("localScale", startPos).Ease(ease, time, time2);
+		tmp = new TweenParms().Prop("localScale", targetScale).Ease(ease, amplitude, period);
 		sequence.Insert(0.0f, HOTween.To(form.transform, 0.3f, tmp));
 
 		tmp = new TweenParms().Prop("position", destPos);

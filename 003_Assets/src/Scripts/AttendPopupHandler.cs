@@ -40,8 +40,7 @@ public class AttendPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
         if (time.Equals("NONE")) // 첫번째 일때
         {
-            DateTime now = DateTime.Now;
-            start = now.ToString(CultureInfo.InvariantCulture);
+            start = DateTime.Now.ToString(CultureInfo.InvariantCulture);
             PlayerPrefs.SetString("REWARD_START", start);  // 시작일
             PlayerPrefs.SetString("REWARD_TIME", start);  // 시작일
             PlayerPrefs.Save();
@@ -54,16 +53,15 @@ public class AttendPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         else
         {
             DateTime current = DateTime.Now;
-            DateTime last = DateTime.Parse(start, CultureInfo.InvariantCulture);
-            TimeSpan daySpan = current.Date - last.Date;
+            DateTime startDate = DateTime.Parse(start, CultureInfo.InvariantCulture);
+            TimeSpan daySpan = current.Date - startDate.Date;
             DateTime lastTime = DateTime.Parse(time, CultureInfo.InvariantCulture);
             TimeSpan daySpanTime = current.Date - lastTime.Date;
 
             // 비정상 루트
             if (daySpanTime.Days > 1 || PlayerPrefs.GetString("REWARD_6", "NONE").Equals("REWARD"))
             {
-                DateTime now = DateTime.Now;
-                start = now.ToString(CultureInfo.InvariantCulture);
+                start = DateTime.Now.ToString(CultureInfo.InvariantCulture);
                 PlayerPrefs.SetString("REWARD_START", start);  // 시작일
                 PlayerPrefs.SetString("REWARD_TIME", start);  // 지난번 접속일(날짜)
                 PlayerPrefs.Save();
@@ -171,7 +169,7 @@ public class AttendPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             daily[index].transform.Find("text").gameObject.SetActive(true);
             daily[index].transform.Find("gift").gameObject.SetActive(status == STATUS.FUTURE ? true : false);
             daily[index].transform.Find("text").gameObject.GetComponent<Renderer>().enabled = true;
-            daily[index].transform.Find("text").gameObject.GetComponent<tk2dTextMesh>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+            daily[index].transform.Find("text").gameObject.GetComponent<tk2dTextMesh>().color = Color.white;
 
             tk2dSprite sprite = daily[index].GetComponent<tk2dSprite>();
             int spriteId = sprite.GetSpriteIdByName(status == STATUS.FUTURE ? "bg_item-locked" : "bg_item-opened");
@@ -205,7 +203,7 @@ public class AttendPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         Holoville.HOTween.TweenParms parmsY = new Holoville.HOTween.TweenParms().Prop("localScale", new Holoville.HOTween.Plugins.PlugVector3Y(0.8f, ease));
         parmsY.OnComplete(() => 
         { 
-            Holoville.HOTween.HOTween.To(gift.transform, 0.3f, "localScale", Vector3.one * 1.0f); 
+            Holoville.HOTween.HOTween.To(gift.transform, 0.3f, "localScale", Vector3.one); 
         });
         Holoville.HOTween.HOTween.To(gift.transform, 0.3f, parmsY);
 

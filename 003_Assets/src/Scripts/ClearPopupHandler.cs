@@ -111,7 +111,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     private IEnumerator coClearPopupAnimation()
     {
         
-        Holoville.HOTween.HOTween.To(this.ribbon.transform, 0.3f, new Holoville.HOTween.TweenParms().Prop("localScale", new Vector3(1.0f, 1.0f, 1.0f)).Ease(EaseType.EaseOutBack));
+        Holoville.HOTween.HOTween.To(this.ribbon.transform, 0.3f, new Holoville.HOTween.TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutBack));
         yield return new WaitForSeconds(0.2f);
 
         BMSoundHelper.Play("se_clearpopup", false);
@@ -127,7 +127,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         this.messageRoot.gameObject.Popup(0.5f);
         yield return new WaitForSeconds(0.5f);
 
-        Holoville.HOTween.HOTween.To(this.btnRoot.gameObject.transform, 0.5f, new Holoville.HOTween.TweenParms().Prop("localScale", new Vector3(1.0f, 1.0f, 1.0f)).Ease(EaseType.EaseOutBack));
+        Holoville.HOTween.HOTween.To(this.btnRoot.gameObject.transform, 0.5f, new Holoville.HOTween.TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutBack));
 
         if (isFirstClear)
         {

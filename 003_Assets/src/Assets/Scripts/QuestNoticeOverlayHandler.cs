@@ -80,8 +80,7 @@ public class QuestNoticeOverlayHandler : MonoBehaviour, IUIOverlay, IHandlerBase
 
     }
 
-    void ShowAnimation(GameObject targetBg) {
-        var bg = targetBg;
+    void ShowAnimation(GameObject bg) {
         HOTween.Kill("QuestNoticeOverlay");
         Vector3 bgTarget = new Vector3(0, -1.5f, 0);
         bg.transform.localPosition = new Vector3(0, 1.5f, 0);

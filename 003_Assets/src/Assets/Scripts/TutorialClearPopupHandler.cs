@@ -48,7 +48,7 @@ public class TutorialClearPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase 
     IEnumerator coClearPopupAnimation() {
 
         HOTween.To(ribbon.transform, 0.3f, new TweenParms()
-            .Prop("localScale", new Vector3(1,1,1))
+            .Prop("localScale", Vector3.one)
             .Ease ( EaseType.EaseOutBack));
 
         yield return new WaitForSeconds(0.2f);
@@ -67,7 +67,7 @@ public class TutorialClearPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase 
         yield return new WaitForSeconds(0.5f);
 
 
-        HOTween.To(btnRoot.gameObject.transform, 0.5f, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f)).Ease(EaseType.EaseOutBack));
+        HOTween.To(btnRoot.gameObject.transform, 0.5f, new TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutBack));
         yield return new WaitForSeconds(0.3f);
     }
 

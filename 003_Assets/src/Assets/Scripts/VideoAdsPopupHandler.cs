@@ -50,23 +50,23 @@ public class VideoAdsPopupHandler : MonoBehaviour, IPopupWnd
 
     public void OnEnterPopup( object param )
     {
-        ZONE iZone = (ZONE)param;
-        Director.zoneName = iZone.ToString();
-        if ( ZONE.PLAY_SCENE == iZone || ZONE.STORE_POPUP == iZone )
+        ZONE zone = (ZONE)param;
+        Director.zoneName = zone.ToString();
+        if ( ZONE.PLAY_SCENE == zone || ZONE.STORE_POPUP == zone )
         {
             desc.text = "Watch a short video,\nand get a free hint!";
         }
-        else if ( ZONE.EPISODE_CLEAR == iZone )
+        else if ( ZONE.EPISODE_CLEAR == zone )
         {
             desc.text = "Watch a short video,\nand get 2 free hints!";
         }
-        else if ( ZONE.RETRY_DAILY_TIMEATTACK == iZone )
+        else if ( ZONE.RETRY_DAILY_TIMEATTACK == zone )
         {
             desc.text = "Watch a short video,\nand retry daily puzzle!";
         }
         else
         {
-            Debugger.Assert(false, "VideoAdsPopupHandler _ OnEnterPopup _ wrong ZONE type : " + iZone );
+            Debugger.Assert(false, "VideoAdsPopupHandler _ OnEnterPopup _ wrong ZONE type : " + zone );
         }
     }
 

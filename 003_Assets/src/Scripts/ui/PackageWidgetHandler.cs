@@ -166,8 +166,7 @@ public class PackageWidgetHandler : MonoBehaviour, IWidget
 		//클리어됐을 때 언락 애니메이션
 		if (data.record.isClear && !data.record.isClearAnimation)
 		{
-			IEnumerator co = coClearPopupAnimation();
-			StartCoroutine(co);
+			StartCoroutine(coClearPopupAnimation());
 
 			//로깅
 			Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
@@ -222,8 +221,7 @@ public class PackageWidgetHandler : MonoBehaviour, IWidget
 	{
 		if (data.record.isNewUnlock && !data.record.isUnlockAnimation)
 		{
-			IEnumerator co = coUnlockPopupAnimation();
-			StartCoroutine(co);
+			StartCoroutine(coUnlockPopupAnimation());
 
 			//로깅
 			Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));

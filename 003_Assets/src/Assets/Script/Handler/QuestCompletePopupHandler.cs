@@ -55,19 +55,18 @@ public class QuestCompletePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	#region IPopupWnd implementation
 	public void OnEnterPopup(object param)
 	{
-		object[] param2 = (object[])param;
-		if (((string)param2[0]).Equals("self"))
+		object[] paramList = (object[])param;
+		if (((string)paramList[0]).Equals("self"))
 		{
-			quest = (Data.Quest)param2[1];
+			quest = (Data.Quest)paramList[1];
 
 			message1.text = string.Format("Completed the \"{0}\" Quest", quest.title);
 			message1.Commit();
 
-			string value = quest.rewardCount <= 1 ? string.Format("{0} Hint", quest.rewardCount) : string.Format("{0} Hints", quest.rewardCount);
-			message3.text = value;
+			message3.text = quest.rewardCount <= 1 ? string.Format("{0} Hint", quest.rewardCount) : string.Format("{0} Hints", quest.rewardCount);
 			message3.Commit();
 
-			animationCount = (int)PriveLio.Wallet.GetItemCount("hint");
+			animationCount = PriveLio.Wallet.GetItemCount("hint");
 
 			hintAnimationText.text = string.Format("x{0}", animationCount);
 			hintAnimationText.Commit();
@@ -88,9 +87,9 @@ public class QuestCompletePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             PlayerPrefs.DeleteKey("save_assert_key");
             PlayerPrefs.Save();
 		}
-		else if (((string)param2[0]).Equals("all"))
+		else if (((string)paramList[0]).Equals("all"))
 		{
-			QuestCompleteWidgetHandler[] quests = (QuestCompleteWidgetHandler[])param2[1];
+			QuestCompleteWidgetHandler[] quests = (QuestCompleteWidgetHandler[])paramList[1];
 
 			message1.text = string.Format("Completed the {0} Quests", quests.Length);
 			message1.Commit();
@@ -108,11 +107,10 @@ public class QuestCompletePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                 PlayerPrefs.Save();
 			}
 
-			string value = totalReward <= 1 ? string.Format("{0} Hint", totalReward) : string.Format("{0} Hints", totalReward);
-			message3.text = value;
+			message3.text = totalReward <= 1 ? string.Format("{0} Hint", totalReward) : string.Format("{0} Hints", totalReward);
 			message3.Commit();
 
-			animationCount = (int)PriveLio.Wallet.GetItemCount("hint");
+			animationCount = PriveLio.Wallet.GetItemCount("hint");
 
 			hintAnimationText.text = string.Format("x{0}", animationCount);
 			hintAnimationText.Commit();
@@ -196,7 +194,7 @@ public class QuestCompletePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 			           .Prop("localScale", new Vector3(1.2f, 1.2f, 1.2f))
 			           .Ease(EaseType.EaseInBack)
 			           );
-			GameObject obj = Instantiate(particle) as GameObject;
+			GameObject obj = Instantiate(particle);
 			obj.transform.parent = particleRoot.gameObject.transform;
 			obj.transform.localPosition = Vector3.zero;
 			obj.GetComponent<ParticleEmitter>().emit = true;
@@ -223,13 +221,13 @@ public class QuestCompletePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 			yield return new WaitForSeconds(0.5f);
 
-			int hintCount = 0;
+			int walletHintCount = 0;
 			{
-				hintCount = (int)PriveLio.Wallet.GetItemCount("hint");
+				walletHintCount = PriveLio.Wallet.GetItemCount("hint");
 			}
 
 			HOTween.To(this, 0.3f, new TweenParms()
-					   .Prop("animationCount", hintCount)
+					   .Prop("animationCount", walletHintCount)
 	    	       		.OnUpdate(OnCountUpdateCallback)
 					   );
 		}

@@ -164,21 +164,21 @@ public class QuestPopupHandler : MonoBehaviour, IPopupWnd, IScrollLevel, IHandle
 		// 1 진행률 0%
 		// 2 그 외
 		
-		for (int qdx2 = 0; qdx2 < Root.Data.quests.Length; qdx2++)
+		for (int qdx = 0; qdx < Root.Data.quests.Length; qdx++)
 		{
-			if (Root.Data.quests[qdx2].updateNumber > PlannerBuild.Instance.updateNumber) 
+			if (Root.Data.quests[qdx].updateNumber > PlannerBuild.Instance.updateNumber) 
 				continue;
 
-			if(!Root.Data.quests[qdx2].record.isClear && !Root.Data.quests[qdx2].record.isRecive && GetSortIndex(Root.Data.quests[qdx2]) == 2)
+			if(!Root.Data.quests[qdx].record.isClear && !Root.Data.quests[qdx].record.isRecive && GetSortIndex(Root.Data.quests[qdx]) == 2)
 			{
 				var w = Widget.Create<QuestInProcessWidgetHandler>();
 				w.transform.parent = pageContents.transform;
 				w.transform.localPosition = position;
 				position.y -= widgetInterval;
 				w.transform.localScale = Vector3.one;
-				w.gameObject.name = string.Format("{0:D3}.{1}", qdx2, w.gameObject.name);
+				w.gameObject.name = string.Format("{0:D3}.{1}", qdx, w.gameObject.name);
 
-				w.SetData(Root.Data.quests[qdx2], this.gameObject);
+				w.SetData(Root.Data.quests[qdx], this.gameObject);
 				
 				widgets.Add(w.gameObject);
 			}
@@ -244,12 +244,10 @@ public class QuestPopupHandler : MonoBehaviour, IPopupWnd, IScrollLevel, IHandle
 			}
 		}
 
-		GameObject content = pageContents.gameObject;
-
-		Bounds bounds = new Bounds(content.transform.position, Vector3.zero);
-		for (int sdx2 = 0; sdx2 < widgets.Count; sdx2++)
+		Bounds bounds = new Bounds(pageContents.transform.position, Vector3.zero);
+		for (int wdx = 0; wdx < widgets.Count; wdx++)
 		{
-			bounds.Encapsulate(widgets[sdx2].GetComponent<Renderer>().bounds);
+			bounds.Encapsulate(widgets[wdx].GetComponent<Renderer>().bounds);
 		}
 
 		pageArea.ContentLength = bounds.size.y + 1.5f;

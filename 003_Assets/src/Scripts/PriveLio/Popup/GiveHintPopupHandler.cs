@@ -135,7 +135,7 @@ public class GiveHintPopupHandler : MonoBehaviour, IPopupWnd
 		hint.gameObject.SetActive(false);
 		
 		ribbon.gameObject.transform.localScale = new Vector3(0,0.5f,1);
-		HOTween.To (ribbon.transform, 0.3f, new TweenParms ().Prop("localScale", new Vector3(1,1,1)).Ease(EaseType.EaseOutBack));
+		HOTween.To (ribbon.transform, 0.3f, new TweenParms ().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutBack));
 		
 		yield return new WaitForSeconds(0.2f);
 		
@@ -158,7 +158,7 @@ public class GiveHintPopupHandler : MonoBehaviour, IPopupWnd
 		
 		HOTween.To (gift.transform, 0.2f, new TweenParms ().Prop("localScale", new Vector3(1.2f, 1.2f, 1.2f)).Ease(EaseType.Linear));
 		
-		GameObject p = GameObject.Instantiate(particle) as GameObject;
+		GameObject p = GameObject.Instantiate(particle);
 		p.transform.parent = particleRoot.gameObject.transform;
 		p.transform.localPosition = Vector3.zero;
 		p.GetComponent<ParticleEmitter>().emit = true;
@@ -179,11 +179,7 @@ public class GiveHintPopupHandler : MonoBehaviour, IPopupWnd
 		
 		yield return new WaitForSeconds(0.5f);
 		
-		int hintCount = 0;
-		
-		hintCount = PriveLio.Wallet.GetItemCount("hint");
-		
-		HOTween.To (this, 0.3f, new TweenParms ().Prop ("animationCount", hintCount).OnUpdate(OnCountUpdateCallback));
+		HOTween.To (this, 0.3f, new TweenParms ().Prop ("animationCount", PriveLio.Wallet.GetItemCount("hint")).OnUpdate(OnCountUpdateCallback));
 	}
 
 	private void OnCountUpdateCallback()

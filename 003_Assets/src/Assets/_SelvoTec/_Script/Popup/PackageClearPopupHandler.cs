@@ -68,9 +68,8 @@ public class PackageClearPopupHandler : MonoBehaviour, IPopupWnd {
             btnRoot.gameObject.transform.localPosition = new Vector3(0f, -6.34f, 0f);
             messageRoot1.transform.localPosition = new Vector3(0f, -0.7f, 0f);
 
-            Bounds bounds1 = unlockMessage.GetEstimatedMeshBoundsForString(unlockMessage.text);
-            var boundsMax = bounds1.max;
-            var unlockMessageX = (boundsMax.x + shine.GetUntrimmedBounds().min.x) * 0.5f;
+            Bounds textBounds = unlockMessage.GetEstimatedMeshBoundsForString(unlockMessage.text);
+            var unlockMessageX = (textBounds.max.x + shine.GetUntrimmedBounds().min.x) * 0.5f;
             unlockParent.localPosition = new Vector3(-unlockMessageX, 0f, 0f);
 
         }
@@ -108,7 +107,7 @@ public class PackageClearPopupHandler : MonoBehaviour, IPopupWnd {
 
     private IEnumerator coClearPopupAnimation()
     {
-        HOTween.To(ribbon.transform, 0.3f, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f)).Ease(EaseType.EaseOutBack));
+        HOTween.To(ribbon.transform, 0.3f, new TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutBack));
 
         yield return new WaitForSeconds(0.2f);
 
@@ -124,7 +123,7 @@ public class PackageClearPopupHandler : MonoBehaviour, IPopupWnd {
         messageRoot.gameObject.Popup(0.5f);
         coloredPapaer.SetActive(true);
         yield return new WaitForSeconds(0.5f);
-        HOTween.To(btnRoot.gameObject.transform, 0.5f, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f)).Ease(EaseType.EaseOutBack));
+        HOTween.To(btnRoot.gameObject.transform, 0.5f, new TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutBack));
         yield return new WaitForSeconds(0.3f);
 
     }

@@ -100,7 +100,7 @@ public class PushGiftPopupHandler : MonoBehaviour, IPopupWnd
 
 		Vector3 landPos = itemAniCountPos;
 		itemAniCount.gameObject.transform.localPosition = itemAniCountPos;
-		itemAniCount.color = new Color(1f,1f,1f,1f);
+		itemAniCount.color = Color.white;
 		landPos.y = itemAniCountPos.y + 1f;
 		
 		Sequence seq = new Sequence (parm);

@@ -165,9 +165,7 @@ public class DailyClearPopupHandler : MonoBehaviour, IPopupWnd
         
 		DWATTHelper.logEvent ("DailyClearReward", new object[]{reward});
 		
-		List<int> countList;
-		List<int> countList2 = new List<int>(){1,2,3};
-		countList = countList2;
+		List<int> countList = new List<int>(){1,2,3};
 		
 		countList = this.ShuppleList<int> (countList);
 		
@@ -234,7 +232,7 @@ public class DailyClearPopupHandler : MonoBehaviour, IPopupWnd
 
         yield return new WaitForSeconds(0.1f);
 
-		GameObject newPerticle = Instantiate(particle) as GameObject;
+		GameObject newPerticle = Instantiate(particle);
 		newPerticle.transform.parent = particleRoots[index].gameObject.transform;
 		newPerticle.transform.localPosition = Vector3.zero;
 		newPerticle.GetComponent<ParticleEmitter>().emit = true;
@@ -290,7 +288,7 @@ public class DailyClearPopupHandler : MonoBehaviour, IPopupWnd
 		{
 			if (i == index)
 				continue;
-			GameObject newPerticleLocal = Instantiate(particle) as GameObject;
+			GameObject newPerticleLocal = Instantiate(particle);
 			newPerticleLocal.transform.parent = particleRoots[i].gameObject.transform;
 			newPerticleLocal.transform.localPosition = Vector3.zero;
 			newPerticleLocal.GetComponent<ParticleEmitter>().emit = true;
@@ -332,12 +330,12 @@ public class DailyClearPopupHandler : MonoBehaviour, IPopupWnd
 
 		HOTween.To(ribbon.transform, 0.3f,
 		   new TweenParms()
-		   .Prop("localScale", new Vector3(1f, 1f, 1f))
+		   .Prop("localScale", Vector3.one)
 		   .Ease(EaseType.EaseOutBack));
 
 		HOTween.To(shine.transform, 0.3f,
 		   new TweenParms()
-		   .Prop("localScale", new Vector3(1f, 1f, 1f))
+		   .Prop("localScale", Vector3.one)
 		   .Ease(EaseType.EaseOutBack));
 
 		yield return new WaitForSeconds(0.3f);
@@ -357,7 +355,7 @@ public class DailyClearPopupHandler : MonoBehaviour, IPopupWnd
 
 		HOTween.To(btnRoot.gameObject.transform, 0.5f,
 				   new TweenParms()
-				   .Prop("localScale", new Vector3(1f, 1f, 1f))
+				   .Prop("localScale", Vector3.one)
 				   .Ease(EaseType.EaseOutBack));
 
 		block.SetActive(false);
@@ -390,7 +388,7 @@ public class DailyClearPopupHandler : MonoBehaviour, IPopupWnd
 		block_timeAttack.SetActive(true);
 
 		// 초기 크기 설정
-		objMoveItem.transform.localPosition = new Vector3(0, 0, 0);
+		objMoveItem.transform.localPosition = Vector3.zero;
 		objMoveItem.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
 
 		ribbon_timeAttack.transform.localScale = new Vector3(0.01f, 0.01f, 1f);

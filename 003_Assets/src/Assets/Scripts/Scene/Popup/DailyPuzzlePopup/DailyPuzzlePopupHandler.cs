@@ -173,15 +173,15 @@ public class DailyPuzzlePopupHandler : MonoBehaviour, IPopupWnd
 			
 			Debugger.Assert (timeAttackPackage != null , "failed finding time attack package. package name : " + packageName);
 			
-			Data.Level perStage = this.PickTimeAttackLevel (timeAttackPackage);
+			Data.Level stageLevel = this.PickTimeAttackLevel (timeAttackPackage);
 			
-			Debugger.Assert (perStage != null, "failed finding time attack level.");
+			Debugger.Assert (stageLevel != null, "failed finding time attack level.");
 			
-			list.Add (new Tuple<Data.Package, Data.Level> (timeAttackPackage, perStage));
+			list.Add (new Tuple<Data.Package, Data.Level> (timeAttackPackage, stageLevel));
 		}
 	}
 
-	void ClickDaily(bool isLocked, bool isCleared, string popupParam, string packageName, int randomIndex, string logEventParameter)
+	void ClickDaily(bool isLocked, bool isCleared, string popupParam, string packageName, int randomSeed, string logEventParameter)
 	{
 		BMSoundHelper.Play("se_btnclick");
 
@@ -210,7 +210,7 @@ public class DailyPuzzlePopupHandler : MonoBehaviour, IPopupWnd
 		
 		DataContainer<Data.Root>.Data.currentPackage = DataContainer<Data.Root>.Data.packages[packageIndex];
 		
-		System.Random rand = new System.Random(randomIndex);
+		System.Random rand = new System.Random(randomSeed);
 		List<int> randomIndexList = new List<int> ();
 	
 		for (int i = 0; i < 366; i++)
