@@ -208,7 +208,7 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene, IScrollLevel, IHandl
 
     void HandleOnClickReplayButton()
     {
-        System.Action<object> step2 = (confirm) =>
+        System.Action<object> onConfirmAnswer = (confirm) =>
         {
             if ((bool)confirm)
             {
@@ -219,15 +219,15 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene, IScrollLevel, IHandl
             }
         };
 
-        System.Action<object> step1 = (confirm) =>
+        System.Action<object> onResetAnswer = (confirm) =>
         {
             if ((bool)confirm)
             {
-                Scene.QueuePopup("PackageResetConfirmPopup", null, step2);
+                Scene.QueuePopup("PackageResetConfirmPopup", null, onConfirmAnswer);
             }
         };
 
-        Scene.ShowPopup("PackageResetPopup", null, step1);
+        Scene.ShowPopup("PackageResetPopup", null, onResetAnswer);
     }
 
 	void SetBottomPosition(){

@@ -213,7 +213,7 @@ public class MultiPlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
             totalPlayTime += playTime;
 
-            int rIndex = currentLevelCount <= 3 ? currentLevelCount : 3;
+            int rIndex = currentLevelCount <= TOTAL_COUNT ? currentLevelCount : TOTAL_COUNT;
             roundPlayTime[rIndex - 1] = playTime;
             playTime = 0;
 

@@ -201,9 +201,7 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel, IHan
             deco.SetDecoration(i % deco.RepeatCount);
         }
 
-        GameObject container = pageContents0.gameObject;
-
-        Bounds bounds = new Bounds(container.transform.position, Vector3.zero);
+        Bounds bounds = new Bounds(pageContents0.transform.position, Vector3.zero);
         for (int i = 0; i < tmpWidget.Count; i++)
             bounds.Encapsulate(tmpWidget[i].GetComponent<Renderer>().bounds);
 

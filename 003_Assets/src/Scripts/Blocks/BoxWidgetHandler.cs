@@ -31,7 +31,7 @@ public class BoxWidgetHandler : MonoBehaviour, IWidget
 		"block_black",
 	};
 
-	private bool rotation;
+	private bool spinStarted;
 	private float g = -0.1f;
 
 	private Vector3 velocity = Vector3.one;
@@ -45,10 +45,10 @@ public class BoxWidgetHandler : MonoBehaviour, IWidget
 		if (gameObject.transform.localPosition.y < -20f)	
 			return;
 
-		if (!rotation)
+		if (!spinStarted)
 		{
 			this.gameObject.Rotate((UnityEngine.Random.Range(0, 2) != 0) ? 960f : -960f, 2f);
-			rotation = true;
+			spinStarted = true;
 		}
 		
 		time += Time.deltaTime;
@@ -67,7 +67,7 @@ public class BoxWidgetHandler : MonoBehaviour, IWidget
 		transform.eulerAngles = Vector3.zero;
 		time = 0f;
 		velocity = Vector3.one;
-		rotation = false;
+		spinStarted = false;
 
 		this.isClear = false;
 

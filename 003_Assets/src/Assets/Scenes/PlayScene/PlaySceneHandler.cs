@@ -181,7 +181,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
                     (
                         this.sprGaugeForegroundArray[iter],
                         0.5f,
-                        new TweenParms().Prop("color", new Color(1, 1, 1, 1))
+                        new TweenParms().Prop("color", Color.white)
                     )
                 );
 
@@ -497,13 +497,12 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
 
     private void HandleOnEndTimeAttack()
     {
-        this.ProcessClearTimeAttack(flag: 1);
+        this.ProcessClearTimeAttack(reason: 1);
     }
 
     public void OnLeaveScene()
     {
-        bool check = PlayerPrefs.HasKey("save_assert_key");
-        Debugger.Assert(check == false, PlayerPrefs.GetString("save_assert_key"));
+        Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
         PlayerPrefs.SetString("save_assert_key", "PlayScenehandler.OnLeaveScene");
         PlayerPrefs.Save();
 
@@ -588,8 +587,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
         if (!isDailyPuzzle)
         {
             const int PAGE_UNIT = 20;
-            bool check = PlayerPrefs.HasKey("save_assert_key");
-            Debugger.Assert(check == false, PlayerPrefs.GetString("save_assert_key"));
+            Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
             PlayerPrefs.SetString("save_assert_key", "PlaySceneHandler.LoadLevel1");
             PlayerPrefs.Save();
 
@@ -609,8 +607,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
 
         if (!isDailyPuzzle)
         {
-            bool check = PlayerPrefs.HasKey("save_assert_key");
-            Debugger.Assert(check == false, PlayerPrefs.GetString("save_assert_key"));
+            Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
             PlayerPrefs.SetString("save_assert_key", "PlaySceneHandler.LoadLevel2");
             PlayerPrefs.Save();
 
@@ -709,8 +706,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
 
         if (DataContainer.Data.tutorialdata.record.isFirstVideoAds == true)
         {
-            bool check = PlayerPrefs.HasKey("save_assert_key");
-            Debugger.Assert(check == false, PlayerPrefs.GetString("save_assert_key"));
+            Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
             PlayerPrefs.SetString("save_assert_key", "PlaySceneHandler.OnClickVideoAds");
             PlayerPrefs.Save();
 
@@ -798,7 +794,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
         else if (isDailyPuzzle == true
             && isTimeAttackMode == true)
         {
-            this.ProcessClearTimeAttack(flag: 0);
+            this.ProcessClearTimeAttack(reason: 0);
         }
         else
         {
@@ -835,8 +831,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
 
             if ((DataContainer.Data.currentLevel.num + 1) < DataContainer.Data.currentPackage.levels.Length)
             {
-                bool check = PlayerPrefs.HasKey("save_assert_key");
-                Debugger.Assert(check == false, PlayerPrefs.GetString("save_assert_key"));
+                Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
                 PlayerPrefs.SetString("save_assert_key", "PlaySceneHandler.OnClear1");
                 PlayerPrefs.Save();
 
@@ -848,8 +843,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
             }
 
             {
-                bool check = PlayerPrefs.HasKey("save_assert_key");
-                Debugger.Assert(check == false, PlayerPrefs.GetString("save_assert_key"));
+                Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
                 PlayerPrefs.SetString("save_assert_key", "PlaySceneHandler.OnClear2");
                 PlayerPrefs.Save();
 
@@ -876,8 +870,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
                         unlockPackageNames += DataContainer.Data.packages[i].display;
 
                         {
-                            bool check = PlayerPrefs.HasKey("save_assert_key");
-                            Debugger.Assert(check == false, PlayerPrefs.GetString("save_assert_key"));
+                            Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
                             PlayerPrefs.SetString("save_assert_key", "PlaySceneHandler.OnClear3");
                             PlayerPrefs.Save();
 
@@ -906,8 +899,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
             bool isPackageClear = false;
             if (DataContainer.Data.currentLevel.num + 1 >= DataContainer.Data.currentPackage.levels.Length && !DataContainer.Data.currentPackage.record.isClear)
             {
-                bool check = PlayerPrefs.HasKey("save_assert_key");
-                Debugger.Assert(check == false, PlayerPrefs.GetString("save_assert_key"));
+                Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
                 PlayerPrefs.SetString("save_assert_key", "PlaySceneHandler.OnClear4");
                 PlayerPrefs.Save();
 
@@ -928,8 +920,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
                 && UnLockReporter.starCount >= Director.Instance.rotateUnlockCount)
             {
                 {
-                    bool check = PlayerPrefs.HasKey("save_assert_key");
-                    Debugger.Assert(check == false, PlayerPrefs.GetString("save_assert_key"));
+                    Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
                     PlayerPrefs.SetString("save_assert_key", "PlaySceneHandler.OnClear5");
                     PlayerPrefs.Save();
 
@@ -954,8 +945,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
                 && UnLockReporter.starCount >= Director.Instance.dailyUnlockCount)
             {
                 {
-                    bool check = PlayerPrefs.HasKey("save_assert_key");
-                    Debugger.Assert(check == false, PlayerPrefs.GetString("save_assert_key"));
+                    Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
                     PlayerPrefs.SetString("save_assert_key", "PlaySceneHandler.OnClear6");
                     PlayerPrefs.Save();
 
@@ -988,11 +978,11 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
 
     #region Member_ClearPopup
 
-    void ProcessClearTimeAttack(int flag)
+    void ProcessClearTimeAttack(int reason)
     {
         this.timer.Pause();
 
-        if (flag == 2)
+        if (reason == 2)
         {
             if (this.clearTimeAttackPuzzleCount > 0)
             {
@@ -1023,7 +1013,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
             return;
         }
 
-        if (flag == 1)
+        if (reason == 1)
         {
             if (this.clearTimeAttackPuzzleCount == 0) // TRY AGAIN
             {
@@ -1291,7 +1281,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
         getItem.transform.localScale = Vector3.one;
 
         HOTween.To(getBg.transform, 0.3f, 
-            new TweenParms().Prop("localPosition", new Vector3(0, 0, 0))
+            new TweenParms().Prop("localPosition", Vector3.zero)
                             .Ease(EaseType.EaseOutBack)
             );
             
@@ -1320,7 +1310,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
 
         yield return new WaitForSeconds(0.1f);
 
-        GameObject particleObj = GameObject.Instantiate(particle) as GameObject;
+        GameObject particleObj = GameObject.Instantiate(particle);
         particleObj.transform.parent = particleRoot.gameObject.transform;
         particleObj.transform.localPosition = Vector3.zero;
         particleObj.GetComponent<ParticleEmitter>().emit = true;
@@ -1637,7 +1627,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
     {
         if (this.isDailyPuzzle == true && isTimeAttackMode == true)
         {
-            this.ProcessClearTimeAttack(flag: 2);
+            this.ProcessClearTimeAttack(reason: 2);
         }
         else
         {
@@ -1813,8 +1803,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
             && PlayerPrefs.GetInt(string.Format("FB_D{0}", ts.Days), 0) == 0)
         {
             PlayerPrefs.SetInt(string.Format("FB_D{0}", ts.Days), 1);
-            string logString = string.Format("fb_d{0}", (object)ts.Days);
-            FirebaseEvent.FireOnLogEvent(logString);
+            FirebaseEvent.FireOnLogEvent(string.Format("fb_d{0}", ts.Days));
         }
     }
 

@@ -120,7 +120,7 @@ public class ParticleAnimation : MonoBehaviour{
 					if(Data.parms[0] != null)
 					{
 						Transform transformTemp = ((GameObject)Data.parms[0]).transform;
-						if((float)transformTemp.localPosition.x >= (float)Data.parms[1] + 3)
+						if(transformTemp.localPosition.x >= (float)Data.parms[1] + 3)
 						{
 							transformTemp.Translate(-0.5f,  0f, 0f);
 						}else if(transformTemp.localPosition.x < (float)Data.parms[1] + 3)

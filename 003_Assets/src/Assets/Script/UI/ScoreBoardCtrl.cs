@@ -21,10 +21,10 @@ public class ScoreBoardCtrl : MonoBehaviour
 
 	public void SetOpponentInfo( MultiPlaySceneHandler.MatchUser _opp)
 	{
-		float tA = 0.5f;
+		float baseScale = 0.5f;
 
 		oppName.text = _opp.name;
-		oppName.scale = Vector3.one * (tA - (oppName.text.Length -1) * 0.01f);
+		oppName.scale = Vector3.one * (baseScale - (oppName.text.Length -1) * 0.01f);
 
 		oppFlag.gameObject.SetActive(true);
 		oppFlag.spriteName = _opp.countryCode;

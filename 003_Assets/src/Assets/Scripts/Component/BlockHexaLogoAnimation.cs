@@ -35,13 +35,13 @@ public class BlockHexaLogoAnimation : MonoBehaviour
 		hexapink.transform.localScale = new Vector3(0, 0, 1);
 
 		Sequence seq = new Sequence(new SequenceParms().Id("BlockHexaLogoAnimation"));
-		seq.Insert(0.3f, HOTween.To(block.transform, 0.5f, new TweenParms().Prop("localScale", new Vector3(1f,1f, 1.0f)).Ease(EaseType.EaseOutBack)));
-		seq.Insert(0.8f, HOTween.To(hexapuzzle.transform, 1.5f, new TweenParms().Prop("localScale", new Vector3(1f,1f, 1.0f)).Ease(EaseType.EaseOutElastic)));
+		seq.Insert(0.3f, HOTween.To(block.transform, 0.5f, new TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutBack)));
+		seq.Insert(0.8f, HOTween.To(hexapuzzle.transform, 1.5f, new TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutElastic)));
 
 
-		seq.Insert(0.5f, HOTween.To(hexablue.transform, 0.25f, new TweenParms().Prop("localScale", new Vector3(1,1,1.0f))));
-		seq.Insert(0.6f, HOTween.To(hexagreen.transform, 0.25f, new TweenParms().Prop("localScale", new Vector3(1,1,1.0f))));			
-		seq.Insert(0.7f, HOTween.To(hexapink.transform, 0.25f, new TweenParms().Prop("localScale", new Vector3(1,1,1.0f))));		
+		seq.Insert(0.5f, HOTween.To(hexablue.transform, 0.25f, new TweenParms().Prop("localScale", Vector3.one)));
+		seq.Insert(0.6f, HOTween.To(hexagreen.transform, 0.25f, new TweenParms().Prop("localScale", Vector3.one)));			
+		seq.Insert(0.7f, HOTween.To(hexapink.transform, 0.25f, new TweenParms().Prop("localScale", Vector3.one)));		
 		
 		seq.Play();
 	}

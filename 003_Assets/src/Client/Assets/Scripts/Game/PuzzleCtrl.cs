@@ -442,7 +442,7 @@ public class PuzzleCtrl : MonoBehaviour
             Vector3     temp = BlockCoordinate.coordinate.PuzzleToWorld(point.x, point.y);
             temp.z = -2.0f;
             
-            if( (this.boxRootWidgets.Count - 1) < (int)i )
+            if( (this.boxRootWidgets.Count - 1) < i )
             {
                 BoxRootWidgetHandler  rootWidget = Widget.Create<BoxRootWidgetHandler>();
                 this.boxRootWidgets.Add(rootWidget);
@@ -923,17 +923,16 @@ public class PuzzleCtrl : MonoBehaviour
             this.isRotate = false;
         }
 
-        Vector3     localPosistion = viewCamera.ScreenToWorldPoint(mousePosition);
-        localPosistion.z = -9.0f;
-        this.clickObject.transform.position = localPosistion;
+        Vector3     worldPosition = viewCamera.ScreenToWorldPoint(mousePosition);
+        worldPosition.z = -9.0f;
+        this.clickObject.transform.position = worldPosition;
 
         if( this.isRotate == true )
         {
             return;
         }
 
-        Vector3         shadowPosition = transform.InverseTransformPoint(this.currentRoot.transform.position);
-        var currentRootPoint = BlockCoordinate.coordinate.WorldToPuzzle( shadowPosition );
+        var currentRootPoint = BlockCoordinate.coordinate.WorldToPuzzle( transform.InverseTransformPoint(this.currentRoot.transform.position) );
 
         // 고정된 상태일때 2칸을 초과해 벗어나면 리셋
         if( this.lastFixedShadowPoint.HasValue )
@@ -1026,8 +1025,7 @@ public class PuzzleCtrl : MonoBehaviour
         this.currentRoot.transform.parent = transform;
         this.clickObject.transform.position = Vector3.zero;
 
-        Vector3         temp = transform.InverseTransformPoint(this.currentRoot.transform.position);
-        var currentRootPoint = BlockCoordinate.coordinate.WorldToPuzzle(temp);
+        var currentRootPoint = BlockCoordinate.coordinate.WorldToPuzzle(transform.InverseTransformPoint(this.currentRoot.transform.position));
 
         if (this.isRotate == true)
         {
@@ -1143,7 +1141,7 @@ public class PuzzleCtrl : MonoBehaviour
         {
             for(int j = 0 ; j < this.boxRootWidgets[i].points.Count ; j++)
             {
-                this.boxRootWidgets[i].boxWidgets[j].sprite.color = new UnityEngine.Color32(255, 255, 255, 255);
+                this.boxRootWidgets[i].boxWidgets[j].sprite.color = Color.white;
             }
         }
 
@@ -1350,19 +1348,19 @@ public class PuzzleCtrl : MonoBehaviour
     /// </summary>
     public void UseReply()
     {
-        bool isSound = true;
+        bool isBoardEmpty = true;
 
         for(int i = 0 ; i < this.boardInfos.Count ; i++)
         {
             if( this.boardInfos[i].index >= 0 )
             {
-                isSound = false;
+                isBoardEmpty = false;
             }
 
             this.boardInfos[i].index = -1;
         }
 
-        if( isSound == false )
+        if( isBoardEmpty == false )
         {
             BMSoundHelper.Play("se_blockreset", false, 1.0f);
         }

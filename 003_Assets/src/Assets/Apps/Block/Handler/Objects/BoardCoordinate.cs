@@ -68,14 +68,14 @@ public class Coordinate
     public Point WorldToPuzzle(Vector3 position)
     {
         Point point;
-        point.x = (int)Mathf.Round((float)((position.x / (this.sizeX * 0.75f)) + ((float)this.width / 2f) - 0.5f));
+        point.x = (int)Mathf.Round((position.x / (this.sizeX * 0.75f)) + ((float)this.width / 2f) - 0.5f);
         if ((point.x % 2) == 0)
         {
-            point.y = (int)Mathf.Round((float)((position.y / this.sizeY) + ((float)this.height / 2f) - 0.5f));
+            point.y = (int)Mathf.Round((position.y / this.sizeY) + ((float)this.height / 2f) - 0.5f);
         }
         else
         {
-            point.y = (int)Mathf.Round((float)(((position.y - (this.sizeY / 2f)) / this.sizeY) + ((float)this.height / 2f) - 0.5f));
+            point.y = (int)Mathf.Round(((position.y - (this.sizeY / 2f)) / this.sizeY) + ((float)this.height / 2f) - 0.5f);
         }
         return point;
     }
