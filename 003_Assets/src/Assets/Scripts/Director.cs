@@ -351,8 +351,8 @@ public class Director : SingletonMonoBehaviour<Director>
     {
         if (DataContainer<Data.Root>.Data.options.record.bgm)
         {
-            string bgmName = string.Format("{0}_{1}", this.bgmName, BMThemeHelper.ThemeName);
-            BMSoundHelper.PlayBGM(bgmName);
+            string themedBgmName = string.Format("{0}_{1}", this.bgmName, BMThemeHelper.ThemeName);
+            BMSoundHelper.PlayBGM(themedBgmName);
         }
         else
         {
@@ -409,10 +409,10 @@ public class Director : SingletonMonoBehaviour<Director>
 
     void SetLevelNumber()
     {
-        for (int departmentIndex = 0; departmentIndex < DataContainer<Data.Root>.Data.packages.Length; departmentIndex++)
+        for (int packageIndex = 0; packageIndex < DataContainer<Data.Root>.Data.packages.Length; packageIndex++)
         {
-            for (int levelIndex = 0; levelIndex < DataContainer<Data.Root>.Data.packages[departmentIndex].levels.Length; levelIndex++)
-                DataContainer<Data.Root>.Data.packages[departmentIndex].levels[levelIndex].num = levelIndex;
+            for (int levelIndex = 0; levelIndex < DataContainer<Data.Root>.Data.packages[packageIndex].levels.Length; levelIndex++)
+                DataContainer<Data.Root>.Data.packages[packageIndex].levels[levelIndex].num = levelIndex;
         }
     }
     

@@ -135,11 +135,11 @@ public class tk2dUIScrollPage : MonoBehaviour
     // The level slot of that index on page p, made from the prefab levelWidget the first time.
     GameObject Slot(int p, int index)
     {
-        string name = string.Format("{0:D3}.{1}", index, levelWidget);
+        string slotName = string.Format("{0:D3}.{1}", index, levelWidget);
         Transform page = pages[p].transform;
         for (int c = 0; c < page.childCount; c++)
         {
-            if (page.GetChild(c).name == name)
+            if (page.GetChild(c).name == slotName)
             {
                 return page.GetChild(c).gameObject;
             }
@@ -147,7 +147,7 @@ public class tk2dUIScrollPage : MonoBehaviour
 
         GameObject level = Instantiate(Resources.Load<GameObject>(levelWidget));
         int i = index - p * levelCount;
-        level.name = name;
+        level.name = slotName;
         level.transform.SetParent(page, false);
         level.transform.localPosition = new Vector3((i % columns - (columns - 1) / 2f) * levelSpacing, -(i / columns) * levelSpacing, 0f);
         return level;

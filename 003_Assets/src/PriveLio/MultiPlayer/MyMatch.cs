@@ -44,16 +44,16 @@ namespace PriveLio.MultiPlayer
 			PriveLio.Diagnostics.Debugger.Log("Match.SetActive : " + _impl.GetType().FullName);
 
 			if(impl != null) {
-				impl.OnRecv = (Action<object>)Delegate.Remove(impl.OnRecv, new Action<object>(FireOnRecv));
-				impl.OnFin = (Action<object>)Delegate.Remove(impl.OnFin, new Action<object>(FireOnFin));
-				impl.OnClose = (Action<bool>)Delegate.Remove(impl.OnClose, new Action<bool>(FireOnClose));
+				impl.OnRecv -= FireOnRecv;
+				impl.OnFin -= FireOnFin;
+				impl.OnClose -= FireOnClose;
 			}
 
 			impl = _impl;
 
-			impl.OnRecv = (Action<object>)Delegate.Combine(impl.OnRecv, new Action<object>(FireOnRecv));
-			impl.OnFin = (Action<object>)Delegate.Combine(impl.OnFin, new Action<object>(FireOnFin));
-			impl.OnClose = (Action<bool>)Delegate.Combine(impl.OnClose, new Action<bool>(FireOnClose));
+			impl.OnRecv += FireOnRecv;
+			impl.OnFin += FireOnFin;
+			impl.OnClose += FireOnClose;
 		}
 
 		public static void InitUser()

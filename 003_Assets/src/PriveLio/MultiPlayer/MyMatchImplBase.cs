@@ -309,7 +309,7 @@ namespace PriveLio.MultiPlayer
 
 					int answer = (int)msg;
 
-					Diagnostics.Debugger.Assert(answer != 0, "MatchImplBase.OnRecv[Packet.REMATCH] Recieve message must 1 or 2,msg is" + answer);
+					Diagnostics.Debugger.Assert(answer != (int)REMATCH.NONE, "MatchImplBase.OnRecv[Packet.REMATCH] Recieve message must 1 or 2,msg is" + answer);
 
 					MyMatch.Opponent.rematchAnswer = answer;
 					if(MyMatch.Me.rematchAnswer != (int)REMATCH.NONE) {
@@ -355,8 +355,7 @@ namespace PriveLio.MultiPlayer
 				var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 				ms.Write(arrBytes, offset, arrBytes.Length - offset);
 				ms.Seek(0, System.IO.SeekOrigin.Begin);
-				var obj = bf.Deserialize(ms);
-				return obj;
+				return bf.Deserialize(ms);
 			}
 		}
 	}

@@ -78,10 +78,10 @@ public static class DataMigration
 				
 				int packageindex = Array.FindIndex(DataContainer<Data.Root>.Data.packages, (item) => item.name.Equals(splitCleartarget[0]));
 				
-				bool levelclear = DataContainer<Data.Root>.Data.packages[packageindex].record.isClear;
+				bool packageclear = DataContainer<Data.Root>.Data.packages[packageindex].record.isClear;
 				bool questclear = DataContainer<Data.Root>.Data.quests[i].record.isClear;
 				
-				if (levelclear == true && questclear == false)
+				if (packageclear == true && questclear == false)
 				{
 					Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
 					PlayerPrefs.SetString("save_assert_key", "DataMigration.QuestPackageClearMigration");
@@ -94,7 +94,7 @@ public static class DataMigration
 					
 					PlayerPrefs.Save ();
 				}
-				else if (levelclear == false && questclear == true)
+				else if (packageclear == false && questclear == true)
 				{
 					DataContainer<Data.Root>.Data.quests[i].record.isClear = false;
 					DataContainer<Data.Root>.Data.quests[i].record.isRecive = false;
@@ -138,18 +138,16 @@ public static class DataMigration
 		}
 	}
 	
-	static void QuestCommonMigration(string questName, int questCount)
+	static void QuestCommonMigration(string successMethod, int progressCount)
 	{
-		int questcount = questCount;
-		
 		for (int i=0; i<DataContainer<Data.Root>.Data.quests.Length; i++)
 		{
 			// 퀘스트 고치기
-			if (DataContainer<Data.Root>.Data.quests[i].successmethod.Equals(questName))
+			if (DataContainer<Data.Root>.Data.quests[i].successmethod.Equals(successMethod))
 			{
 				string[] splitCleartarget = DataContainer<Data.Root>.Data.quests[i].cleartarget.Split(',');
 				
-				if (questcount >= Convert.ToInt32(splitCleartarget[0]) && DataContainer<Data.Root>.Data.quests[i].record.isClear == false)
+				if (progressCount >= Convert.ToInt32(splitCleartarget[0]) && DataContainer<Data.Root>.Data.quests[i].record.isClear == false)
 				{
 					Debugger.Assert(!PlayerPrefs.HasKey("save_assert_key"), PlayerPrefs.GetString("save_assert_key"));
 					PlayerPrefs.SetString("save_assert_key", "DataMigration.QuestCommonMigration");
@@ -162,7 +160,7 @@ public static class DataMigration
 					
 					PlayerPrefs.Save ();
 				}
-				else if (questcount < Convert.ToInt32(splitCleartarget[0]) && DataContainer<Data.Root>.Data.quests[i].record.isClear == true)
+				else if (progressCount < Convert.ToInt32(splitCleartarget[0]) && DataContainer<Data.Root>.Data.quests[i].record.isClear == true)
 				{
 					DataContainer<Data.Root>.Data.quests[i].record.isClear = false;
 					DataContainer<Data.Root>.Data.quests[i].record.isRecive = false;

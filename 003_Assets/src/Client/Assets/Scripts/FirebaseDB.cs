@@ -73,11 +73,7 @@ public class FirebaseDB
     {
         Debug.LogFormat("jdoe FirebaseDB ListInternal");
 
-        Firebase.Database.DatabaseReference defaultco = reference.Child("data").Child(SingletonMonoBehaviour<FirebaseSync>.Instance.user.UserId);
-        Firebase.Database.Query query
-            = defaultco;
-        
-        query.GetValueAsync().ContinueWith(taskToFindUser =>
+        reference.Child("data").Child(SingletonMonoBehaviour<FirebaseSync>.Instance.user.UserId).GetValueAsync().ContinueWith(taskToFindUser =>
         {
             Debug.LogFormat("jdoe FirebaseDB list({0}) end complete?: {1}", tableName, taskToFindUser.IsCompleted);
             if (taskToFindUser.IsFaulted)

@@ -36,8 +36,7 @@ using System;
 
 		protected override void SendInternalImpl(byte cmd, object msg)
 		{
-            var data = MyMatchImplBase.ObjectToByteArray(cmd, msg);
-			GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(true, data);
+			GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(true, MyMatchImplBase.ObjectToByteArray(cmd, msg));
 		}
 
 		private void OnAuthenticated(bool success)

@@ -24,7 +24,7 @@ public class IntroSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 	public GameObject btnMultiPlay;
 	public Transform[] bottomButtons;
 	public static bool isDaily;
-	private bool onAuthenicate;
+	private bool isAuthenticating;
 
 	void Start()
 	{
@@ -232,14 +232,14 @@ public class IntroSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
       Platform.SetRecoverPoint("MultiPlay");
       AdManager.SkipInterstitial(60.0f);
 
-      if(onAuthenicate) return;
+      if(isAuthenticating) return;
 
       if(!GooglePlayGames.PlayGamesPlatform.Instance.localUser.authenticated)
       {
-        onAuthenicate = true;
+        isAuthenticating = true;
         Platform.SetRecoverPoint("social");
         GooglePlayGames.PlayGamesPlatform.Instance.Authenticate((success) => {
-          onAuthenicate = false;
+          isAuthenticating = false;
           if(success) MultiPlayMatch();
         });
       }
@@ -439,8 +439,8 @@ public class IntroSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
   {
     if(IsAvailableThanks())
     {
-      Vector3 ppt  = cam.GetComponent<Camera>().WorldToScreenPoint(bigThanks.gameObject.transform.position);
-      Scene.QueuePopup("SpecialSalePopup", new object[] { ppt, null }, (isOK) =>
+      Vector3 giftIconScreenPos  = cam.GetComponent<Camera>().WorldToScreenPoint(bigThanks.gameObject.transform.position);
+      Scene.QueuePopup("SpecialSalePopup", new object[] { giftIconScreenPos, null }, (isOK) =>
         {
           if (isOK != null && isOK.GetType() == typeof(bool) && (bool)isOK)
           {
@@ -700,14 +700,14 @@ public class IntroSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 
   #region SocialHandle
 
-  private void ShowSocial(bool Achieve = true)
+  private void ShowSocial(bool showAchievements = true)
   {
     if (Social.localUser.authenticated)
     {
       Scene.Lock("Loading");
       AchievementReporter.SyncSocial(()=>{
         Scene.Unlock();
-        if(Achieve)
+        if(showAchievements)
         {
           SocialPlatformBase.ShowAchievementsUI();
         }
@@ -730,7 +730,7 @@ public class IntroSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 
           AchievementReporter.SyncSocial(()=>{
             Scene.Unlock();
-            if(Achieve)
+            if(showAchievements)
             {
               PriveLio.Context.SocialPlatformBase.ShowAchievementsUI();
             }

@@ -5,7 +5,7 @@ public static class BlockBannerAnchor {
 	const float ANDROID_NAVIGATIONBAR_HEIGHT = 0.6f;
 	static bool isSet = false;
 	
-	static Vector2 totalpoint = Vector2.zero;
+	static Vector2 screenSize = Vector2.zero;
 	static float bannerHeightToWorldPointY = 0.0f;
 	
 	
@@ -13,18 +13,18 @@ public static class BlockBannerAnchor {
 	{
 		if (isSet == false)
 		{
-			totalpoint = GetScreenSize();
+			screenSize = GetScreenSize();
 			int bannerheight = AdManager.GetBannerHeightInPixel();
-			bannerHeightToWorldPointY = (Camera.main.ScreenToWorldPoint(new Vector3(0, bannerheight, 0)).y + totalpoint.y/2);
+			bannerHeightToWorldPointY = (Camera.main.ScreenToWorldPoint(new Vector3(0, bannerheight, 0)).y + screenSize.y/2);
 			bannerHeightToWorldPointY += ANDROID_NAVIGATIONBAR_HEIGHT;
 			isSet = true;
 		}
 		
 		bool isnotAdFree = (PriveLio.Store.UncleBill.IsRich == false);
 		if (isnotAdFree)
-			return -Mathf.Abs(totalpoint.y) / 2 + bannerHeightToWorldPointY;
+			return -Mathf.Abs(screenSize.y) / 2 + bannerHeightToWorldPointY;
 		else
-			return -Mathf.Abs(totalpoint.y) / 2 + ANDROID_NAVIGATIONBAR_HEIGHT;
+			return -Mathf.Abs(screenSize.y) / 2 + ANDROID_NAVIGATIONBAR_HEIGHT;
 	}
 	
 	static Vector2 GetScreenSize()
@@ -38,8 +38,8 @@ public static class BlockBannerAnchor {
 	{
 		Vector3 topMasklocalPosition = Scene.CurrentScene().transform.InverseTransformPoint(topMask.transform.position);
 		float totalY = Mathf.Abs(topMasklocalPosition.y - 2f) +  Mathf.Abs(bottomMask.transform.localPosition.y);
-		int integer = (int) (totalY / originalwidgetInterval);
-		return totalY / (integer + 1);
+		int intervalCount = (int) (totalY / originalwidgetInterval);
+		return totalY / (intervalCount + 1);
 	}
 	
 	public static void SetBottomPosition(GameObject bottomMask, GameObject bottom)
