@@ -221,13 +221,8 @@ public class QuestCompletePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 			yield return new WaitForSeconds(0.5f);
 
-			int walletHintCount = 0;
-			{
-				walletHintCount = PriveLio.Wallet.GetItemCount("hint");
-			}
-
 			HOTween.To(this, 0.3f, new TweenParms()
-					   .Prop("animationCount", walletHintCount)
+					   .Prop("animationCount", PriveLio.Wallet.GetItemCount("hint"))
 	    	       		.OnUpdate(OnCountUpdateCallback)
 					   );
 		}
